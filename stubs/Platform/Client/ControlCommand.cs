@@ -1,0 +1,70 @@
+// Stand-in for the trading platform's control commands and product-theme interface (Cubic.Wizard):
+// the commands that window buttons bind to, and what a plug-in implements to supply its theme
+// resources to WPFApplication.
+using System;
+using System.Windows;
+using System.Windows.Input;
+using CRootGUI.Common;
+
+namespace Cubic.Wizard
+{
+    /// <summary>窗口按钮绑定的命令</summary>
+    public interface IControlCommand : ICommand
+    {
+    }
+
+    /// <summary>执行与判断都以命令本身为参数的命令</summary>
+    public class ControlCommand : IControlCommand
+    {
+        private readonly Action<ControlCommand> _execute;
+        private readonly Func<ControlCommand, bool> _canExecute;
+        private readonly bool _isAsync;
+
+        /// <param name="isAsync">true 时执行动作排入调度器稍后运行</param>
+        /// <param name="key">命令标识</param>
+        public ControlCommand(Action<ControlCommand> execute, Func<ControlCommand, bool> canExecute = null, bool isAsync = false, string key = null)
+        {
+            if (execute == null)
+            {
+                throw new ArgumentNullException("execute");
+            }
+            _execute = execute;
+            _canExecute = canExecute;
+            _isAsync = isAsync;
+            Key = key;
+        }
+
+        public string Key { get; private set; }
+
+        public event EventHandler CanExecuteChanged
+        {
+            add { CommandManager.RequerySuggested += value; }
+            remove { CommandManager.RequerySuggested -= value; }
+        }
+
+        public bool CanExecute(object parameter)
+        {
+            return _canExecute == null || _canExecute(this);
+        }
+
+        public void Execute(object parameter)
+        {
+            if (_isAsync)
+            {
+                CommonDispatcher.Dispatcher.BeginInvoke(new Action(() => _execute(this)));
+            }
+            else
+            {
+                _execute(this);
+            }
+        }
+    }
+
+    /// <summary>产品主题：按主题名给出图标与主题资源字典</summary>
+    public interface IProductTheme
+    {
+        ResourceDictionary GetIconResourceDictionary(string themename);
+
+        ResourceDictionary GetThemeResourceDictionary(string themename);
+    }
+}
