@@ -172,7 +172,7 @@ namespace ETFArbitragingWindow
             : this()
         {
             OrderQty = arbitrage.OrderQty;
-            if (arbitrage.DPFlag == Cubic.MarketFlag.Premium)
+            if (arbitrage.DPFlag == DPFlag.Premium)
             {
                 GetElementByName<Image>("DiscountLogo").Visibility = Visibility.Collapsed;
                 GetElementByName<Image>("PremiumLogo").Visibility = Visibility.Visible;

@@ -12,7 +12,6 @@ namespace ETFArbitragingWindow
     using System.Windows.Input;
     using System.Windows.Media;
     using BLToolkit.Data.Linq;
-    using BLToolkit.Reflection;
     using CRootGUI.Common;
     using CRootGUI.Common.Commands;
     using CRootGUI.Common.Database;
@@ -23,7 +22,6 @@ namespace ETFArbitragingWindow
     using Cubic.Quotation.ChartBase;
     using Cubic.Trade;
     using Cubic.Wizard;
-    using DMP;
     using ETFArbitragingWindow.Chart;
     using ETFArbitragingWindow.DBModel;
     using ETFArbitragingWindow.Model;
@@ -441,9 +439,16 @@ namespace ETFArbitragingWindow
             GlobalInfo.Initialize();
             _priceInfos.Clear();
             _failedArbitrages.Clear();
+            AllFees = new Dictionary<long, List<TradingFee>>();
             //通过账户恢复套利
             foreach (var account in Cubic.Account.AccountCenter.Instance.AccountInfos.Where(x => x.IsLoginCheck))
             {
+                // 账户费率，供 GetCustTradingFee 查询
+                var feeAns = Cubic.GlobalInfo.RequestCenter.ReqCenter.Request(new QRYCustTradingFeeREQ { InternalAcctId = account.InternalAcctId }, (Cubic.Connection.Timeout)15000) as QRYCustTradingFeeANS;
+                AllFees[account.InternalAcctId] = feeAns == null || feeAns.CustTradingFeeGroup == null
+                    ? new List<TradingFee>()
+                    : feeAns.CustTradingFeeGroup.Select(x => new TradingFee { BsType = x.BsType, CommisionRate = x.CommisionRate, ExchID = x.ExchID, FeeType = x.FeeType, StkType = x.StkType, TradeType = x.TradeType, ValueType = x.ValueType }).ToList();
+
                 var qryReq = new QRYETFArbInfoREQ { InternalAcctId = account.InternalAcctId };
                 QRYETFArbInfoANS qryAns =
                     Cubic.GlobalInfo.RequestCenter.ReqCenter.Request(qryReq, (Cubic.Connection.Timeout)15000) as

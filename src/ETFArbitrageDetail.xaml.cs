@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using ClientPlatformInterfaceBase;
 using CRootGUI.Common.Commands;
 using CRootGUI.Common.Helpers;
 using Cubic.BusinessDialog;
@@ -646,7 +645,7 @@ namespace ETFArbitragingWindow
         {
             // Premium selects the "Premium" template; every other flag falls through to
             // "Discount".
-            this.TemplateKey = (this.Arbitrage.DPFlag == DPFlagEnum.Premium)
+            this.TemplateKey = (this.Arbitrage.DPFlag == DPFlag.Premium)
                                    ? "Premium"
                                    : "Discount";
         }

@@ -10,11 +10,8 @@ using CRootGUI.Common;
 using Cubic.Business;
 using Cubic.Quotation;
 using Cubic.Trade;
-using Cubic.Trade.BaseBusiness;
-using Cubic.Trade.BaseBusiness.Order;
 using Cubic.Trade.Tools;
 using Cubic.Account.Position;
-using DMP;
 
 namespace ETFArbitragingWindow.Model
 {
@@ -243,7 +240,7 @@ namespace ETFArbitragingWindow.Model
             UpdateQty();
             // For buys the creatable units are checked, otherwise the redeemable units. A
             // shortfall only warns; the user may still continue, and the default button is No.
-            if (_arbitrage.DPFlag == BSType.Buy && CanSubscriptQty < _orderQty)
+            if (_arbitrage.DPFlag == DPFlag.Premium && CanSubscriptQty < _orderQty)
             {
                 if (MessageBox.Show("可申购数量小于" + _orderQty + "，是否继续交易", "确认", MessageBoxButton.YesNo,
                             MessageBoxImage.Exclamation, MessageBoxResult.No) == MessageBoxResult.No)
@@ -251,7 +248,7 @@ namespace ETFArbitragingWindow.Model
                     return false;
                 }
             }
-            if (_arbitrage.DPFlag != BSType.Buy && CanRedeemUnit < _orderQty)
+            if (_arbitrage.DPFlag != DPFlag.Premium && CanRedeemUnit < _orderQty)
             {
                 if (MessageBox.Show("可赎回数量小于" + _orderQty + "，是否继续交易", "确认", MessageBoxButton.YesNo, MessageBoxImage.Exclamation, MessageBoxResult.No) == MessageBoxResult.No)
                 {

@@ -4,7 +4,6 @@ using CRootGUI.Common.Helpers;
 using Cubic.Config;
 using Cubic.GlobalInfo;
 using Cubic.Wizard;
-using ClientPlatformInterfaceBase;
 
 namespace ETFArbitragingWindow.Model
 {

@@ -1,17 +1,11 @@
-using ClientPlatformInterfaceBase.Notation;
 using CRootGUI.Common.Database;
-using CRootGUI.Common.MessageDialog;
-using ETFArbitragingWindow.Common;
 using ETFArbitragingWindow.DBModel;
-using ETFArbitragingWindow.WithMessage;
 using Cubic.Account;
 using Cubic.Business;
 using Cubic.Connection;
-using Cubic.DataBase;
 using Cubic.Quotation;
 using Cubic.Trade;
 using Cubic.Trade.BaseBusiness.Basket;
-using Cubic.Trade.Order;
 using Cubic.Trade.Tools;
 
 namespace ETFArbitragingWindow.Model

@@ -246,7 +246,11 @@ namespace Cubic.Trade
             {
                 if (request.OptStatus == 2)
                 {
-                    CreateOrRedeem(account.InternalAcctId, batchSerialNo, detail);
+                    // 申赎先受理（NS），结果在应答之后才作为回报到达，如同交易所异步处理
+                    OrderRecordBase record = NewRecord(account.InternalAcctId, batchSerialNo, detail.ExchID, detail.StkID, detail.BSType, 13, detail.OrderPrice, detail.OrderQty);
+                    record.StatusCode = "NS";
+                    Detail accepted = detail;
+                    Defer(() => Run(() => CreateOrRedeem(record, accepted), 0));
                 }
                 else
                 {
@@ -354,12 +358,12 @@ namespace Cubic.Trade
             _changedRecords.Add(record);
         }
 
-        private void CreateOrRedeem(long internalAcctId, long batchSerialNo, Detail detail)
+        private bool CreateOrRedeem(OrderRecordBase record, Detail detail)
         {
             ETFSymbol etf = QuotationCenter.QuotCenter.ETFSymbols.FirstOrDefault(x => x.ExchID == detail.ExchID && x.TradeCode == detail.StkID);
             SymbolBase fund = etf == null ? null : QuotationCenter.QuotCenter.GetSymbol(etf.TargetCode);
+            long internalAcctId = record.InternalAcctId;
             long units = detail.OrderQty;
-            OrderRecordBase record = NewRecord(internalAcctId, batchSerialNo, detail.ExchID, detail.StkID, detail.BSType, 13, detail.OrderPrice, units);
             bool done = fund != null && units > 0
                 && (detail.BSType == 'A' ? Create(internalAcctId, etf, fund, units) : detail.BSType == 'R' && Redeem(internalAcctId, etf, fund, units));
             record.StatusCode = done ? "EA" : "NF";
@@ -369,6 +373,18 @@ namespace Cubic.Trade
                 record.KnockQty = units;
                 record.TotalReckoningAmt = (detail.BSType == 'A' ? -1 : 1) * units * unitValue;
             }
+            _changedRecords.Add(record);
+            return done;
+        }
+
+        // 在调用方的同步上下文（WPF 界面线程）上稍后执行，没有时交给线程池
+        private static void Defer(Action action)
+        {
+            SynchronizationContext context = SynchronizationContext.Current;
+            if (context != null)
+                context.Post(x => action(), null);
+            else
+                ThreadPool.QueueUserWorkItem(x => action());
         }
 
         /// <summary>申购：'0' 成份股须足额；'0'/'1' 成份股按持有量记入 ETFKnockQty，基金可用增加</summary>
