@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 
@@ -82,6 +83,27 @@ namespace ETFArbitragingWindow.Chart
         public void OnRender()
         {
             this.InvalidateVisual();
+            // 同一格中叠在图上的各层（辅助线、套利点、机会点）按新坐标重排重画
+            var panel = VisualTreeHelper.GetParent(this) as Panel;
+            if (panel == null)
+                return;
+            foreach (UIElement layer in panel.Children)
+            {
+                if (layer != this)
+                    InvalidateLayer(layer);
+            }
+        }
+
+        private static void InvalidateLayer(DependencyObject element)
+        {
+            var ui = element as UIElement;
+            if (ui != null)
+            {
+                ui.InvalidateArrange();
+                ui.InvalidateVisual();
+            }
+            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(element); i++)
+                InvalidateLayer(VisualTreeHelper.GetChild(element, i));
         }
 
         protected override Size ArrangeOverride(Size finalSize)

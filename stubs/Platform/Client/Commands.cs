@@ -1,9 +1,12 @@
 // Stand-in for the trading platform's delegate commands (CRootGUI.Common.Commands). The commands
 // with two or three typed arguments take them from the command parameter as an object[]
-// ({sender, eventArgs} or {sender, eventArgs, item}), in that order.
+// ({sender, eventArgs} or {sender, eventArgs, item}), in that order; EventCommand builds that
+// parameter when an element's event is bound to such a command in XAML.
 using System;
 using System.ComponentModel;
 using System.Globalization;
+using System.Reflection;
+using System.Windows;
 using System.Windows.Input;
 
 namespace CRootGUI.Common.Commands
@@ -133,6 +136,52 @@ namespace CRootGUI.Common.Commands
         {
             object[] args = CommandParameter.Split(parameter, 3);
             _execute(CommandParameter.As<T1>(args[0]), CommandParameter.As<T2>(args[1]), CommandParameter.As<T3>(args[2]));
+        }
+    }
+
+    /// <summary>
+    /// 事件转命令：元素的 EventName 事件发生时，以 {sender, e} 或 {sender, e, CommandParameter} 执行 Command
+    /// </summary>
+    public static class EventCommand
+    {
+        public static readonly DependencyProperty CommandProperty =
+            DependencyProperty.RegisterAttached("Command", typeof(ICommand), typeof(EventCommand));
+
+        public static readonly DependencyProperty CommandParameterProperty =
+            DependencyProperty.RegisterAttached("CommandParameter", typeof(object), typeof(EventCommand));
+
+        public static readonly DependencyProperty EventNameProperty =
+            DependencyProperty.RegisterAttached("EventName", typeof(string), typeof(EventCommand), new PropertyMetadata(null, OnEventNameChanged));
+
+        public static ICommand GetCommand(DependencyObject d) { return (ICommand)d.GetValue(CommandProperty); }
+        public static void SetCommand(DependencyObject d, ICommand value) { d.SetValue(CommandProperty, value); }
+        public static object GetCommandParameter(DependencyObject d) { return d.GetValue(CommandParameterProperty); }
+        public static void SetCommandParameter(DependencyObject d, object value) { d.SetValue(CommandParameterProperty, value); }
+        public static string GetEventName(DependencyObject d) { return (string)d.GetValue(EventNameProperty); }
+        public static void SetEventName(DependencyObject d, string value) { d.SetValue(EventNameProperty, value); }
+
+        private static void OnEventNameChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            EventInfo eventInfo = d.GetType().GetEvent((string)e.NewValue);
+            if (eventInfo == null)
+            {
+                throw new ArgumentException(d.GetType().Name + " 没有事件 " + e.NewValue);
+            }
+            MethodInfo onEvent = typeof(EventCommand).GetMethod("OnEvent", BindingFlags.NonPublic | BindingFlags.Static);
+            eventInfo.AddEventHandler(d, Delegate.CreateDelegate(eventInfo.EventHandlerType, onEvent));
+        }
+
+        private static void OnEvent(object sender, EventArgs e)
+        {
+            var d = (DependencyObject)sender;
+            ICommand command = GetCommand(d);
+            object parameter = d.ReadLocalValue(CommandParameterProperty) == DependencyProperty.UnsetValue
+                ? new object[] { sender, e }
+                : new object[] { sender, e, GetCommandParameter(d) };
+            if (command != null && command.CanExecute(parameter))
+            {
+                command.Execute(parameter);
+            }
         }
     }
 
