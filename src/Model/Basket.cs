@@ -82,7 +82,7 @@ namespace ETFArbitragingWindow.Model
         //要委托的证券数
         public int DelegateQty
         {
-            get { return AllBasketItems.Count(x => x.IsChecked && GetOrderQty(x) > 0); }
+            get { return AllBasketItems.Count(x => x.IsChecked && x.ExecuteQty > 0); }
         }
 
         internal BatchOrderProxy OrderProxy { get; private set; }
@@ -181,18 +181,12 @@ namespace ETFArbitragingWindow.Model
             UpdateExpectedAmt();
         }
 
-        // 买入只补足持仓缺口（GapQty），卖出为全部宣告股数
-        private long GetOrderQty(BasketItem item)
-        {
-            return BSType == 'B' ? item.GapQty : item.ExecuteQty;
-        }
-
         /// <summary>
-        /// 勾选且委托股数大于 0 的证券按各自价格一次委托；取消或失败时返回 false
+        /// 勾选且宣告股数大于 0 的证券按各自价格一次委托；取消或失败时返回 false
         /// </summary>
         internal bool Order()
         {
-            var items = AllBasketItems.Where(x => x.IsChecked && GetOrderQty(x) > 0).ToList();
+            var items = AllBasketItems.Where(x => x.IsChecked && x.ExecuteQty > 0).ToList();
             foreach (var item in items)
                 item.RefreshPrice();
             UpdateExpectedAmt();
@@ -201,7 +195,7 @@ namespace ETFArbitragingWindow.Model
                     BSType = BSType,
                     ExchID = x.Symbol.ExchID,
                     StkID = x.Symbol.TradeCode,
-                    OrderQty = GetOrderQty(x),
+                    OrderQty = x.ExecuteQty,
                     OrderPrice = x.Price
                 }).ToList());
             if (proxy == null)
