@@ -11,18 +11,15 @@ using System.Windows.Input;
 
 namespace CRootGUI.Common.Commands
 {
-    /// <summary>无参数命令</summary>
-    public class DelegateCommand : ICommand
+    /// <summary>命令的共同部分：随 CommandManager 重新询问可否执行</summary>
+    public abstract class DelegateCommandBase : ICommand
     {
-        private readonly Action _execute;
-
-        public DelegateCommand(Action execute)
+        protected DelegateCommandBase(Delegate execute)
         {
             if (execute == null)
             {
                 throw new ArgumentNullException("execute");
             }
-            _execute = execute;
         }
 
         public event EventHandler CanExecuteChanged
@@ -31,76 +28,67 @@ namespace CRootGUI.Common.Commands
             remove { CommandManager.RequerySuggested -= value; }
         }
 
-        public bool CanExecute(object parameter)
+        public virtual bool CanExecute(object parameter)
         {
             return true;
         }
 
-        public void Execute(object parameter)
+        public abstract void Execute(object parameter);
+    }
+
+    /// <summary>无参数命令</summary>
+    public class DelegateCommand : DelegateCommandBase
+    {
+        private readonly Action _execute;
+
+        public DelegateCommand(Action execute)
+            : base(execute)
+        {
+            _execute = execute;
+        }
+
+        public override void Execute(object parameter)
         {
             _execute();
         }
     }
 
     /// <summary>带一个参数的命令；参数按 T 转换（如 XAML 传来的字符串价格）</summary>
-    public class DelegateCommand<T> : ICommand
+    public class DelegateCommand<T> : DelegateCommandBase
     {
         private readonly Action<T> _execute;
         private readonly Func<T, bool> _canExecute;
 
         public DelegateCommand(Action<T> execute, Func<T, bool> canExecute = null)
+            : base(execute)
         {
-            if (execute == null)
-            {
-                throw new ArgumentNullException("execute");
-            }
             _execute = execute;
             _canExecute = canExecute;
         }
 
-        public event EventHandler CanExecuteChanged
-        {
-            add { CommandManager.RequerySuggested += value; }
-            remove { CommandManager.RequerySuggested -= value; }
-        }
-
-        public bool CanExecute(object parameter)
+        public override bool CanExecute(object parameter)
         {
             return _canExecute == null || _canExecute(CommandParameter.As<T>(parameter));
         }
 
-        public void Execute(object parameter)
+        public override void Execute(object parameter)
         {
             _execute(CommandParameter.As<T>(parameter));
         }
     }
 
     /// <summary>参数为 object[] {arg1, arg2} 的命令（事件转命令：发送者与事件参数）</summary>
-    public class DelegateCommand<T1, T2> : ICommand
+    public class DelegateCommand<T1, T2> : DelegateCommandBase
     {
         private readonly Action<T1, T2> _execute;
 
         public DelegateCommand(Action<T1, T2> execute)
+            : base(execute)
         {
-            if (execute == null)
-            {
-                throw new ArgumentNullException("execute");
-            }
             _execute = execute;
         }
 
-        public event EventHandler CanExecuteChanged
-        {
-            add { CommandManager.RequerySuggested += value; }
-            remove { CommandManager.RequerySuggested -= value; }
-        }
-
-        public bool CanExecute(object parameter)
-        {
-            return true;
-        }
-
-        public void Execute(object parameter)
+        public override void Execute(object parameter)
         {
             object[] args = CommandParameter.Split(parameter, 2);
             _execute(CommandParameter.As<T1>(args[0]), CommandParameter.As<T2>(args[1]));
@@ -108,31 +96,17 @@ namespace CRootGUI.Common.Commands
     }
 
     /// <summary>参数为 object[] {arg1, arg2, arg3} 的命令</summary>
-    public class DelegateCommand<T1, T2, T3> : ICommand
+    public class DelegateCommand<T1, T2, T3> : DelegateCommandBase
     {
         private readonly Action<T1, T2, T3> _execute;
 
         public DelegateCommand(Action<T1, T2, T3> execute)
+            : base(execute)
         {
-            if (execute == null)
-            {
-                throw new ArgumentNullException("execute");
-            }
             _execute = execute;
         }
 
-        public event EventHandler CanExecuteChanged
-        {
-            add { CommandManager.RequerySuggested += value; }
-            remove { CommandManager.RequerySuggested -= value; }
-        }
-
-        public bool CanExecute(object parameter)
-        {
-            return true;
-        }
-
-        public void Execute(object parameter)
+        public override void Execute(object parameter)
         {
             object[] args = CommandParameter.Split(parameter, 3);
             _execute(CommandParameter.As<T1>(args[0]), CommandParameter.As<T2>(args[1]), CommandParameter.As<T3>(args[2]));
