@@ -29,9 +29,6 @@ namespace ETFArbitragingWindow.Chart
         private const int HorizontalParts = 4;
         private const int MinutesPerGridLine = 60;
 
-        public static readonly DependencyProperty ChartInfoProperty =
-            DependencyProperty.Register("ChartInfo", typeof(ChartInfo), typeof(ChartHost), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsArrange | FrameworkPropertyMetadataOptions.AffectsRender));
-
         public static readonly DependencyProperty ChartDataProperty =
             DependencyProperty.Register("ChartData", typeof(ChartData), typeof(ChartHost), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsArrange | FrameworkPropertyMetadataOptions.AffectsRender));
 
@@ -49,15 +46,13 @@ namespace ETFArbitragingWindow.Chart
 
         public ChartHost()
         {
-            // Its own geometry until a binding supplies another one, as in XAxisBar.
             this.ChartInfo = new ChartInfo();
         }
 
-        public ChartInfo ChartInfo
-        {
-            get { return (ChartInfo)GetValue(ChartInfoProperty); }
-            set { SetValue(ChartInfoProperty, value); }
-        }
+        /// <summary>
+        /// 本图的坐标轴，叠加层按名称绑定读取
+        /// </summary>
+        public ChartInfo ChartInfo { get; private set; }
 
         public ChartData ChartData
         {
@@ -97,11 +92,9 @@ namespace ETFArbitragingWindow.Chart
         private static void InvalidateLayer(DependencyObject element)
         {
             var ui = element as UIElement;
+            // InvalidateVisual also invalidates the arrange.
             if (ui != null)
-            {
-                ui.InvalidateArrange();
                 ui.InvalidateVisual();
-            }
             for (int i = 0; i < VisualTreeHelper.GetChildrenCount(element); i++)
                 InvalidateLayer(VisualTreeHelper.GetChild(element, i));
         }
@@ -118,7 +111,7 @@ namespace ETFArbitragingWindow.Chart
             // minute is set before the point, because a HelpLayer redraws on the point's change.
             Point point = e.GetPosition(this);
             ChartInfo info = this.ChartInfo;
-            if (info != null && info.XAxisInfo.PerWidth > 0)
+            if (info.XAxisInfo.PerWidth > 0)
             {
                 this.TimeValue = (int)Math.Round((point.X - info.XAxisInfo.Left) / info.XAxisInfo.PerWidth);
             }
@@ -132,13 +125,7 @@ namespace ETFArbitragingWindow.Chart
         private void UpdateAxis(Size size)
         {
             ChartInfo info = this.ChartInfo;
-            if (info == null)
-            {
-                return;
-            }
-
             info.Rect = new Rect(size);
-            info.YAxisInfo.Width = AxisWidth;
             info.XAxisInfo.Left = AxisWidth;
             info.XAxisInfo.Width = Math.Max(0, size.Width - AxisWidth * 2);
             info.XAxisInfo.PerWidth = info.XAxisInfo.Width / (info.XAxisInfo.TimeValue.Count - 1);
@@ -161,22 +148,19 @@ namespace ETFArbitragingWindow.Chart
             // A transparent background makes the whole area receive mouse moves.
             drawingContext.DrawRectangle(Brushes.Transparent, null, new Rect(this.RenderSize));
 
+            // The axis is already updated: WPF renders only after ArrangeOverride.
             ChartInfo info = this.ChartInfo;
-            if (info != null)
-            {
-                this.UpdateAxis(this.RenderSize);
-                // Picks up a theme change before drawing.
-                info.GetBrush();
-                this.DrawGrid(drawingContext, info);
+            // Picks up a theme change before drawing.
+            info.GetBrush();
+            this.DrawGrid(drawingContext, info);
 
-                ChartData data = this.ChartData;
-                if (data != null && data.MaxOffset > 0)
+            ChartData data = this.ChartData;
+            if (data != null && data.MaxOffset > 0)
+            {
+                this.DrawScale(drawingContext, info, data);
+                foreach (LineData line in data.Datas)
                 {
-                    this.DrawScale(drawingContext, info, data);
-                    foreach (LineData line in data.Datas)
-                    {
-                        this.DrawLine(drawingContext, info, data, line);
-                    }
+                    this.DrawLine(drawingContext, info, data, line);
                 }
             }
 

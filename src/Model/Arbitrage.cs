@@ -102,8 +102,8 @@ namespace ETFArbitragingWindow.Model
         public Basket Basket { get; private set; }
         public FundOperater FundOperater { get; private set; }
         public AROperater AROperater { get; private set; }
-        //图上的套利点，由图表设置
-        public ArbitragingItem ArbitragingItem { get; set; }
+        //图上的套利点（无人设置；DefaultWindow 为空时自建）
+        public ArbitragingItem ArbitragingItem { get; private set; }
 
         public OptStatus OptStatus
         {
@@ -171,7 +171,11 @@ namespace ETFArbitragingWindow.Model
             bool isPremium = DPFlag == DPFlag.Premium;
             OrderTime = FundSymbol.Market != null ? FundSymbol.Market.Now : DateTimeHelper.Now;
             if (!(isPremium ? Basket.Order() : FundOperater.Order()))
+            {
+                // 未送出：调用方不保留本套利
+                Dispose();
                 return false;
+            }
             var proxy = isPremium ? Basket.OrderProxy : FundOperater.OrderProxy;
             if (proxy.Items.All(x => x.Records.Count > 0 && x.Records.All(r => r.StatusCode == "NF")))
             {

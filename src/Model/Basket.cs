@@ -284,7 +284,7 @@ namespace ETFArbitragingWindow.Model
             {
                 foreach (var item in AllBasketItems)
                 {
-                    if (!item.IsChecked || item.Item == null || item.Item.IsComplete || !item.IsItemNeedWithdraw())
+                    if (!item.IsChecked || !item.IsItemNeedWithdraw() || item.Item.IsComplete)
                         continue;
                     if (item.Item.CanWithdrawOrder())
                     {

@@ -98,7 +98,7 @@ namespace ETFArbitragingWindow.Model
 
         internal bool IsItemNeedWithdraw()
         {
-            return Item != null && (DateTimeHelper.Now - LastFillTime).TotalMilliseconds > _fundOperater.FundWithdrawInterval * 1000;
+            return (DateTimeHelper.Now - LastFillTime).TotalMilliseconds > _fundOperater.FundWithdrawInterval * 1000;
         }
 
         // 自动撤补时，撤单回报 DS 后按自动追价价格补足差额

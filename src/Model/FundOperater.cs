@@ -186,7 +186,8 @@ namespace ETFArbitragingWindow.Model
 
         private void OrderProxyOnRecordChgEvent(object sender, RecordChgEventArgs e)
         {
-            if (_fundItem.Item == null || e.Record.ExchID != _fundItem.Symbol.ExchID || e.Record.StkId != _fundItem.Symbol.TradeCode)
+            // 本批次只有基金一行
+            if (_fundItem.Item == null)
                 return;
             _fundItem.OrderInfoUpdate(e.Record, IsAutoFill);
             RefreshShownItems();

@@ -1,23 +1,22 @@
 // Stand-in for BLToolkit's LINQ data-modification extensions (BLToolkit.Data.Linq): Delete, Insert
-// and InsertOrUpdate on a table or query, each handed on to linq2db's LinqExtensions.
+// and InsertOrUpdate on a table, each handed on to linq2db's LinqExtensions.
 using System;
-using System.Linq;
 using System.Linq.Expressions;
 
 namespace BLToolkit.Data.Linq
 {
     public static class LinqExtensions
     {
-        /// <summary>删除查询选中的行，返回删除行数</summary>
-        public static int Delete<T>(this IQueryable<T> source) where T : class
+        /// <summary>删除表中所有行，返回删除行数</summary>
+        public static int Delete<T>(this Table<T> target) where T : class
         {
-            return LinqToDB.LinqExtensions.Delete(Unwrap(source));
+            return LinqToDB.LinqExtensions.Delete(target.Source);
         }
 
         /// <summary>删除满足条件的行，返回删除行数</summary>
-        public static int Delete<T>(this IQueryable<T> source, Expression<Func<T, bool>> predicate) where T : class
+        public static int Delete<T>(this Table<T> target, Expression<Func<T, bool>> predicate) where T : class
         {
-            return LinqToDB.LinqExtensions.Delete(Unwrap(source), predicate);
+            return LinqToDB.LinqExtensions.Delete(target.Source, predicate);
         }
 
         /// <summary>按 setter 的成员初始化插入一行</summary>
@@ -30,12 +29,6 @@ namespace BLToolkit.Data.Linq
         public static int InsertOrUpdate<T>(this Table<T> target, Expression<Func<T>> insertSetter, Expression<Func<T, T>> onDuplicateKeyUpdate) where T : class
         {
             return LinqToDB.LinqExtensions.InsertOrUpdate(target.Source, insertSetter, onDuplicateKeyUpdate);
-        }
-
-        private static IQueryable<T> Unwrap<T>(IQueryable<T> source) where T : class
-        {
-            var table = source as Table<T>;
-            return table != null ? table.Source : source;
         }
     }
 }

@@ -14,14 +14,6 @@ namespace CRootGUI.Common.Commands
     /// <summary>命令的共同部分：随 CommandManager 重新询问可否执行</summary>
     public abstract class DelegateCommandBase : ICommand
     {
-        protected DelegateCommandBase(Delegate execute)
-        {
-            if (execute == null)
-            {
-                throw new ArgumentNullException("execute");
-            }
-        }
-
         public event EventHandler CanExecuteChanged
         {
             add { CommandManager.RequerySuggested += value; }
@@ -42,7 +34,6 @@ namespace CRootGUI.Common.Commands
         private readonly Action _execute;
 
         public DelegateCommand(Action execute)
-            : base(execute)
         {
             _execute = execute;
         }
@@ -60,7 +51,6 @@ namespace CRootGUI.Common.Commands
         private readonly Func<T, bool> _canExecute;
 
         public DelegateCommand(Action<T> execute, Func<T, bool> canExecute = null)
-            : base(execute)
         {
             _execute = execute;
             _canExecute = canExecute;
@@ -83,15 +73,14 @@ namespace CRootGUI.Common.Commands
         private readonly Action<T1, T2> _execute;
 
         public DelegateCommand(Action<T1, T2> execute)
-            : base(execute)
         {
             _execute = execute;
         }
 
         public override void Execute(object parameter)
         {
-            object[] args = CommandParameter.Split(parameter, 2);
-            _execute(CommandParameter.As<T1>(args[0]), CommandParameter.As<T2>(args[1]));
+            var args = (object[])parameter;
+            _execute((T1)args[0], (T2)args[1]);
         }
     }
 
@@ -101,15 +90,14 @@ namespace CRootGUI.Common.Commands
         private readonly Action<T1, T2, T3> _execute;
 
         public DelegateCommand(Action<T1, T2, T3> execute)
-            : base(execute)
         {
             _execute = execute;
         }
 
         public override void Execute(object parameter)
         {
-            object[] args = CommandParameter.Split(parameter, 3);
-            _execute(CommandParameter.As<T1>(args[0]), CommandParameter.As<T2>(args[1]), CommandParameter.As<T3>(args[2]));
+            var args = (object[])parameter;
+            _execute((T1)args[0], (T2)args[1], (T3)args[2]);
         }
     }
 
@@ -137,10 +125,6 @@ namespace CRootGUI.Common.Commands
         private static void OnEventNameChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             EventInfo eventInfo = d.GetType().GetEvent((string)e.NewValue);
-            if (eventInfo == null)
-            {
-                throw new ArgumentException(d.GetType().Name + " 没有事件 " + e.NewValue);
-            }
             MethodInfo onEvent = typeof(EventCommand).GetMethod("OnEvent", BindingFlags.NonPublic | BindingFlags.Static);
             eventInfo.AddEventHandler(d, Delegate.CreateDelegate(eventInfo.EventHandlerType, onEvent));
         }
@@ -177,16 +161,6 @@ namespace CRootGUI.Common.Commands
                 return (T)converter.ConvertFrom(null, CultureInfo.InvariantCulture, parameter);
             }
             return (T)Convert.ChangeType(parameter, typeof(T), CultureInfo.InvariantCulture);
-        }
-
-        internal static object[] Split(object parameter, int count)
-        {
-            var args = parameter as object[];
-            if (args == null || args.Length != count)
-            {
-                throw new ArgumentException(string.Format("命令参数应为 {0} 个元素的 object[]", count), "parameter");
-            }
-            return args;
         }
     }
 }

@@ -67,11 +67,6 @@ namespace CRootGUI.Common
         {
             return new ExDouble(a._value * b._value);
         }
-
-        public override string ToString()
-        {
-            return _value.ToString(CultureInfo.InvariantCulture);
-        }
     }
 
     /// <summary>增删改加锁的 ObservableCollection</summary>
@@ -114,19 +109,12 @@ namespace CRootGUI.Common
 
     public class ThemeChangedArgs : EventArgs
     {
-        public ThemeChangedArgs(string themeName)
-        {
-            ThemeName = themeName;
-        }
-
-        public string ThemeName { get; private set; }
     }
 
     /// <summary>应用级服务：主题（"Dark"/"Light"）切换</summary>
     public class WPFApplication
     {
         private static readonly WPFApplication _current = new WPFApplication();
-        private static readonly string[] _themeNames = { "Dark", "Light" };
 
         private readonly List<IProductTheme> _productThemes = new List<IProductTheme>();
         private readonly List<ResourceDictionary> _merged = new List<ResourceDictionary>();
@@ -138,56 +126,30 @@ namespace CRootGUI.Common
 
         public event EventHandler<ThemeChangedArgs> ThemesChanged;
 
-        public ReadOnlyCollection<string> ThemeNames
-        {
-            get { return Array.AsReadOnly(_themeNames); }
-        }
-
-        /// <summary>当前主题，未切换过时为 null</summary>
-        public string ThemeName { get; private set; }
-
-        /// <summary>登记产品主题；已选主题时立即并入其资源</summary>
+        /// <summary>登记产品主题，换主题时并入其资源</summary>
         public void RegisterProductTheme(IProductTheme theme)
         {
             _productThemes.Add(theme);
-            if (ThemeName != null)
-            {
-                Merge(theme, ThemeName);
-            }
         }
 
-        /// <summary>换主题：替换并入应用资源的字典，再通知 ThemesChanged</summary>
+        /// <summary>换主题（"Dark"/"Light"）：替换并入应用资源的字典，再通知 ThemesChanged</summary>
         public void ChangeTheme(string themeName)
         {
-            if (Array.IndexOf(_themeNames, themeName) < 0)
-            {
-                throw new ArgumentException("未知主题：" + themeName, "themeName");
-            }
             foreach (ResourceDictionary dictionary in _merged)
             {
                 Application.Current.Resources.MergedDictionaries.Remove(dictionary);
             }
             _merged.Clear();
-            ThemeName = themeName;
             foreach (IProductTheme theme in _productThemes)
             {
-                Merge(theme, themeName);
+                AddDictionary(theme.GetIconResourceDictionary(themeName));
+                AddDictionary(theme.GetThemeResourceDictionary(themeName));
             }
             EventHandler<ThemeChangedArgs> handler = ThemesChanged;
             if (handler != null)
             {
-                handler(this, new ThemeChangedArgs(themeName));
+                handler(this, new ThemeChangedArgs());
             }
-        }
-
-        private void Merge(IProductTheme theme, string themeName)
-        {
-            if (Application.Current == null)
-            {
-                throw new InvalidOperationException("换主题需要 WPF Application");
-            }
-            AddDictionary(theme.GetIconResourceDictionary(themeName));
-            AddDictionary(theme.GetThemeResourceDictionary(themeName));
         }
 
         private void AddDictionary(ResourceDictionary dictionary)

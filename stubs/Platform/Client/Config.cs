@@ -1,8 +1,6 @@
 // Stand-in for the trading platform's configuration (Cubic.Config, Cubic.Config.Parameter,
 // Cubic.Config.User): XML-serialised config objects saved under the data folder, and the two
 // config nodes the plug-in reads. No WPF type is named here.
-using System;
-using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Xml.Serialization;
@@ -17,19 +15,13 @@ namespace Cubic.Config
 
         public void Save()
         {
-            if (FilePath == null)
-            {
-                throw new InvalidOperationException("配置没有对应的文件");
-            }
             XmlFile.Write(FilePath, this);
         }
     }
 
-    /// <summary>平台配置节点：每种类型进程内一份，取自 "数据目录/类型名.xml"，没有文件时取默认值</summary>
+    /// <summary>平台配置节点：取自 "数据目录/类型名.xml"，没有文件时取默认值</summary>
     public static class ConfigTool
     {
-        private static readonly Dictionary<Type, object> _nodes = new Dictionary<Type, object>();
-
         public static void GetNodeInUserConfig<T>(out T node) where T : class, new()
         {
             node = GetNode<T>();
@@ -42,17 +34,7 @@ namespace Cubic.Config
 
         private static T GetNode<T>() where T : class, new()
         {
-            lock (_nodes)
-            {
-                object node;
-                if (!_nodes.TryGetValue(typeof(T), out node))
-                {
-                    string file = Path.Combine(InternalDevPlatformProxyProvider.DataFolder, typeof(T).Name + ".xml");
-                    node = XmlFile.ReadOrCreate<T>(file);
-                    _nodes[typeof(T)] = node;
-                }
-                return (T)node;
-            }
+            return XmlFile.ReadOrCreate<T>(Path.Combine(InternalDevPlatformProxyProvider.DataFolder, typeof(T).Name + ".xml"));
         }
     }
 

@@ -4,7 +4,6 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
-using CRootGUI.Common;
 
 namespace Cubic.Wizard
 {
@@ -18,23 +17,14 @@ namespace Cubic.Wizard
     {
         private readonly Action<ControlCommand> _execute;
         private readonly Func<ControlCommand, bool> _canExecute;
-        private readonly bool _isAsync;
 
-        /// <param name="isAsync">true 时执行动作排入调度器稍后运行</param>
-        /// <param name="key">命令标识</param>
+        /// <param name="isAsync">调用方都传 false：同步执行</param>
+        /// <param name="key">命令标识，本替身不用</param>
         public ControlCommand(Action<ControlCommand> execute, Func<ControlCommand, bool> canExecute = null, bool isAsync = false, string key = null)
         {
-            if (execute == null)
-            {
-                throw new ArgumentNullException("execute");
-            }
             _execute = execute;
             _canExecute = canExecute;
-            _isAsync = isAsync;
-            Key = key;
         }
-
-        public string Key { get; private set; }
 
         public event EventHandler CanExecuteChanged
         {
@@ -49,14 +39,7 @@ namespace Cubic.Wizard
 
         public void Execute(object parameter)
         {
-            if (_isAsync)
-            {
-                CommonDispatcher.Dispatcher.BeginInvoke(new Action(() => _execute(this)));
-            }
-            else
-            {
-                _execute(this);
-            }
+            _execute(this);
         }
     }
 

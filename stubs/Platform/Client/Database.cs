@@ -50,18 +50,11 @@ namespace CRootGUI.Common.Database
             get { return _versions; }
         }
 
+        /// <summary>登记下一步（owner 的 Actions 与 Versions 已由其静态构造函数建好）</summary>
         public static void AddUpdateAction(Type owner, string sql)
         {
-            List<UpdateAction> actions;
-            if (!_actions.TryGetValue(owner, out actions))
-            {
-                actions = new List<UpdateAction>();
-                _actions[owner] = actions;
-            }
-            int version;
-            _versions.TryGetValue(owner, out version);
-            version++;
-            actions.Add(new UpdateAction(version, sql));
+            int version = _versions[owner] + 1;
+            _actions[owner].Add(new UpdateAction(version, sql));
             _versions[owner] = version;
         }
     }
@@ -79,12 +72,7 @@ namespace CRootGUI.Common.Database
             string part = updaterType.FullName;
             int applied = db.Execute<int>("SELECT IFNULL(MAX(Version), 0) FROM " + VersionTable + " WHERE Part = @part",
                 new DataParameter("part", part));
-            List<UpdateAction> actions;
-            if (!DBPartUpdater<Database>.Actions.TryGetValue(updaterType, out actions))
-            {
-                return;
-            }
-            foreach (UpdateAction action in actions.Where(a => a.Version > applied).OrderBy(a => a.Version))
+            foreach (UpdateAction action in DBPartUpdater<Database>.Actions[updaterType].Where(a => a.Version > applied))
             {
                 using (DataConnectionTransaction transaction = db.BeginTransaction())
                 {
@@ -101,7 +89,6 @@ namespace CRootGUI.Common.Database
     public class DBConnectionPool : IDisposable
     {
         private readonly string _connectionString;
-        private bool _disposed;
 
         // 明文 SQLite：Microsoft.Data.Sqlite 不带加密，平台的库密码在此不用
         internal DBConnectionPool(string file)
@@ -109,14 +96,10 @@ namespace CRootGUI.Common.Database
             _connectionString = new SqliteConnectionStringBuilder { DataSource = file, Pooling = true }.ToString();
         }
 
-        /// <summary>打开连接；释放前它是本线程的当前连接（嵌套调用共用同一连接）</summary>
+        /// <summary>打开连接；释放前它是本线程的当前连接</summary>
         public DBConnection GetConnection()
         {
-            if (_disposed)
-            {
-                throw new ObjectDisposedException("DBConnectionPool");
-            }
-            return new DBConnection(this);
+            return new DBConnection(Open());
         }
 
         /// <summary>执行更新器登记的结构更新</summary>
@@ -128,7 +111,7 @@ namespace CRootGUI.Common.Database
             }
         }
 
-        internal DataConnection Open()
+        private DataConnection Open()
         {
             return new DataConnection(new DataOptions()
                 .UseSQLite(_connectionString, SQLiteProvider.Microsoft)
@@ -137,14 +120,10 @@ namespace CRootGUI.Common.Database
 
         public void Dispose()
         {
-            if (!_disposed)
+            // 关掉池里闲置的连接，释放文件
+            using (var connection = new SqliteConnection(_connectionString))
             {
-                _disposed = true;
-                // 关掉池里闲置的连接，释放文件
-                using (var connection = new SqliteConnection(_connectionString))
-                {
-                    SqliteConnection.ClearPool(connection);
-                }
+                SqliteConnection.ClearPool(connection);
             }
         }
     }
@@ -155,18 +134,11 @@ namespace CRootGUI.Common.Database
         [ThreadStatic]
         private static DBConnection _current;
 
-        private readonly DBConnectionPool _pool;
-        private readonly DBConnection _outer;
         private readonly DataConnection _db;
-        private readonly bool _ownsConnection;
-        private bool _disposed;
 
-        internal DBConnection(DBConnectionPool pool)
+        internal DBConnection(DataConnection db)
         {
-            _pool = pool;
-            _outer = _current;
-            _ownsConnection = _outer == null || _outer._pool != pool;
-            _db = _ownsConnection ? pool.Open() : _outer._db;
+            _db = db;
             _current = this;
         }
 
@@ -185,19 +157,8 @@ namespace CRootGUI.Common.Database
 
         public void Dispose()
         {
-            if (_disposed)
-            {
-                return;
-            }
-            _disposed = true;
-            if (_current == this)
-            {
-                _current = _outer;
-            }
-            if (_ownsConnection)
-            {
-                _db.Dispose();
-            }
+            _current = null;
+            _db.Dispose();
         }
     }
 

@@ -13,30 +13,15 @@ namespace CRootGUI.Common.Helpers
 {
     public static class DateTimeHelper
     {
-        private static readonly string[] _formats =
-        {
-            "yyyy-MM-dd HH:mm:ss", "yyyy-MM-dd HH:mm:ss.fff", "yyyy-MM-ddTHH:mm:ss", "yyyy/MM/dd HH:mm:ss",
-            "yyyyMMdd HH:mm:ss", "yyyyMMddHHmmss", "yyyy-MM-dd", "yyyy/MM/dd", "yyyyMMdd"
-        };
-
         public static DateTime Now
         {
             get { return DateTime.Now; }
         }
 
-        /// <summary>解析 "yyyy-MM-dd HH:mm:ss" 及常见写法</summary>
+        /// <summary>解析服务端的 "yyyy-MM-dd HH:mm:ss"</summary>
         public static DateTime ToDateTime(string text)
         {
-            if (text == null)
-            {
-                throw new ArgumentNullException("text");
-            }
-            DateTime result;
-            if (DateTime.TryParseExact(text.Trim(), _formats, CultureInfo.InvariantCulture, DateTimeStyles.None, out result))
-            {
-                return result;
-            }
-            return DateTime.Parse(text, CultureInfo.InvariantCulture);
+            return DateTime.ParseExact(text, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         }
     }
 
@@ -48,28 +33,11 @@ namespace CRootGUI.Common.Helpers
             get { return DesignerProperties.GetIsInDesignMode(new DependencyObject()); }
         }
 
-        /// <summary>父元素：先可视树，再逻辑树，再 ContentElement 的父</summary>
+        /// <summary>父元素：先可视树，再逻辑树（如 TextBlock 里的 Run）</summary>
         public static DependencyObject GetParentObject(DependencyObject child)
         {
-            if (child == null)
-            {
-                return null;
-            }
-            if (child is Visual || child is System.Windows.Media.Media3D.Visual3D)
-            {
-                DependencyObject visualParent = VisualTreeHelper.GetParent(child);
-                if (visualParent != null)
-                {
-                    return visualParent;
-                }
-            }
-            DependencyObject logicalParent = LogicalTreeHelper.GetParent(child);
-            if (logicalParent != null)
-            {
-                return logicalParent;
-            }
-            var contentElement = child as ContentElement;
-            return contentElement != null ? ContentOperations.GetParent(contentElement) : null;
+            DependencyObject visualParent = child is Visual ? VisualTreeHelper.GetParent(child) : null;
+            return visualParent ?? LogicalTreeHelper.GetParent(child);
         }
     }
 
@@ -80,13 +48,7 @@ namespace CRootGUI.Common.Helpers
         public static Uri GetRelativeUri(string path, UriKind kind = UriKind.Relative)
         {
             string assemblyName = Assembly.GetCallingAssembly().GetName().Name;
-            string relative = path.Replace('\\', '/').TrimStart('/');
-            string uri = string.Format("/{0};component/{1}", assemblyName, relative);
-            if (kind == UriKind.Absolute)
-            {
-                uri = "pack://application:,," + uri;
-            }
-            return new Uri(uri, kind);
+            return new Uri(string.Format("/{0};component/{1}", assemblyName, path.Replace('\\', '/')), kind);
         }
     }
 }

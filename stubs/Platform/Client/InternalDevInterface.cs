@@ -44,7 +44,7 @@ namespace InternalDevInterface
         }
 
         /// <summary>平台退出：依次执行登记的退出动作（每个一次）</summary>
-        public static void Dispose()
+        internal static void Dispose()
         {
             Action[] actions;
             lock (_quitActions)
@@ -110,7 +110,7 @@ namespace InternalDevInterface
             ProductId = productId;
         }
 
-        public string ProductId { get; private set; }
+        internal string ProductId { get; private set; }
 
         /// <summary>载入 "数据目录/appName/xmlFile"，没有文件时新建；Save 写回该文件</summary>
         public T CreateAppConfig<T>(string xmlFile, string appName) where T : AppConfigRoot, new()
@@ -144,10 +144,6 @@ namespace InternalDevInterface
         /// <summary>平台退出时执行</summary>
         public void RegisterQuitAction(Action action)
         {
-            if (action == null)
-            {
-                throw new ArgumentNullException("action");
-            }
             InternalDevPlatformProxyProvider.AddQuitAction(action);
         }
 

@@ -2,7 +2,6 @@
 // platform's order ticket is not rebuilt: this window only shows the ticket that a click in the
 // five-level quote opens (symbol, side, price, price type). A knock-area (对手价) ticket takes its
 // side from the user's SaleCategory setting.
-using System;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
@@ -39,20 +38,7 @@ namespace Cubic.Business
             AddRow(grid, "价格类型", isLimitPrice ? "限价" : "市价");
             AddRow(grid, "委托价格", isLimitPrice ? price.ToString(priceFormat, CultureInfo.InvariantCulture) : "—");
 
-            var window = new Window
-            {
-                Title = "委托",
-                Content = grid,
-                SizeToContent = SizeToContent.WidthAndHeight,
-                ResizeMode = ResizeMode.NoResize
-            };
-            Window ownerWindow = WindowBase.OwnerWindowOf(owner);
-            if (ownerWindow != null && ownerWindow.IsLoaded)
-            {
-                window.Owner = ownerWindow;
-                window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            }
-            window.Show();
+            new WindowBase { Title = "委托", Content = grid }.Show(owner, false);
         }
 
         /// <summary>委托方向 'B'/'S'；成交区的方向取自用户设置</summary>

@@ -3,13 +3,10 @@
 // hosts in a WPF Window (Show/ShowDialog), with the platform's life-cycle calls (first activation,
 // load, theme change, dispose on close) and template switching by key.
 using System;
-using System.Collections.Concurrent;
 using System.ComponentModel;
-using System.Globalization;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Data;
 using System.Windows.Input;
 using CRootGUI.Common;
 
@@ -18,9 +15,6 @@ namespace Cubic.Wizard
     /// <summary>控件基类：属性变更通知</summary>
     public class ControlBase : ContentControl, INotifyPropertyChanged
     {
-        private static readonly ConcurrentDictionary<Tuple<Type, string>, FieldInfo> _changedEvents =
-            new ConcurrentDictionary<Tuple<Type, string>, FieldInfo>();
-
         public event PropertyChangedEventHandler PropertyChanged;
 
         protected void OnPropertyChanged(string propertyName)
@@ -34,7 +28,7 @@ namespace Cubic.Wizard
 
         /// <summary>
         /// 依赖属性的通用回调：通知 PropertyChanged，并触发子类声明的 "属性名Changed" 事件
-        /// （PropertyChangedHandler 类型的字段式事件，经反射取其委托字段）
+        /// （PropertyChangedHandler 类型的字段式事件，经反射取窗口类自己的委托字段）
         /// </summary>
         public static void DefaultPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -43,14 +37,11 @@ namespace Cubic.Wizard
             {
                 control.OnPropertyChanged(e.Property.Name);
             }
-            FieldInfo field = _changedEvents.GetOrAdd(Tuple.Create(d.GetType(), e.Property.Name + "Changed"), FindChangedEvent);
-            if (field != null)
+            FieldInfo field = d.GetType().GetField(e.Property.Name + "Changed", BindingFlags.Instance | BindingFlags.NonPublic);
+            var handler = field != null ? field.GetValue(d) as PropertyChangedHandler : null;
+            if (handler != null)
             {
-                var handler = (PropertyChangedHandler)field.GetValue(d);
-                if (handler != null)
-                {
-                    handler();
-                }
+                handler();
             }
         }
 
@@ -60,32 +51,11 @@ namespace Cubic.Wizard
             DefaultPropertyChangedCallback(d, e);
             CommandManager.InvalidateRequerySuggested();
         }
-
-        private static FieldInfo FindChangedEvent(Tuple<Type, string> key)
-        {
-            // 私有字段不随继承可见，所以逐级向上找
-            for (Type type = key.Item1; type != null; type = type.BaseType)
-            {
-                FieldInfo field = type.GetField(key.Item2, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (field != null && field.FieldType == typeof(PropertyChangedHandler))
-                {
-                    return field;
-                }
-            }
-            return null;
-        }
     }
 
     /// <summary>联动触发的来源</summary>
     public class TriggerInfo
     {
-        public TriggerInfo(object sender)
-        {
-            Sender = sender;
-        }
-
-        /// <summary>发出联动的窗口</summary>
-        public object Sender { get; private set; }
     }
 
     /// <summary>窗口所在的父窗口信息</summary>
@@ -116,9 +86,6 @@ namespace Cubic.Wizard
     /// <summary>平台窗口基类：由平台放进一个 WPF Window 显示</summary>
     public class WindowBase : ControlBase
     {
-        public static readonly DependencyProperty TitleProperty =
-            DependencyProperty.Register("Title", typeof(string), typeof(WindowBase), new FrameworkPropertyMetadata(null, DefaultPropertyChangedCallback));
-
         private Window _hostWindow;   // Show/ShowDialog 新建的承载窗口
         private Window _window;       // 正在跟随其事件的窗口（承载窗口或所在的窗口）
         private bool _firstActived;
@@ -136,11 +103,8 @@ namespace Cubic.Wizard
         /// <summary>对话框结果，ShowDialog 返回它</summary>
         public bool? DialogResult { get; set; }
 
-        public string Title
-        {
-            get { return (string)GetValue(TitleProperty); }
-            set { SetValue(TitleProperty, value); }
-        }
+        /// <summary>承载窗口的标题</summary>
+        public string Title { get; set; }
 
         /// <summary>承载本控件的 WPF 窗口，未显示时为 null</summary>
         public Window Window
@@ -200,10 +164,6 @@ namespace Cubic.Wizard
         /// <summary>模态显示，返回 DialogResult。owner 为 WindowBase 或 Window</summary>
         public bool? ShowDialog(object owner)
         {
-            if (_hostWindow != null)
-            {
-                throw new InvalidOperationException("窗口已经显示");
-            }
             DialogResult = null;
             CreateHostWindow(owner, false).ShowDialog();
             return DialogResult;
@@ -222,10 +182,7 @@ namespace Cubic.Wizard
             {
                 return;
             }
-            object converted = value == null || property.PropertyType.IsInstanceOfType(value)
-                ? value
-                : Convert.ChangeType(value, property.PropertyType, CultureInfo.InvariantCulture);
-            property.SetValue(this, converted, null);
+            property.SetValue(this, value, null);
         }
 
         /// <summary>窗口第一次激活</summary>
@@ -246,7 +203,7 @@ namespace Cubic.Wizard
             ApplyTemplateKey();
         }
 
-        internal static Window OwnerWindowOf(object owner)
+        private static Window OwnerWindowOf(object owner)
         {
             var window = owner as Window;
             if (window != null)
@@ -276,7 +233,7 @@ namespace Cubic.Wizard
             window.Content = this;
             window.SizeToContent = SizeToContent.WidthAndHeight;
             window.Topmost = topmost;
-            window.SetBinding(System.Windows.Window.TitleProperty, new Binding("Title") { Source = this });
+            window.Title = Title;
             Window ownerWindow = OwnerWindowOf(owner);
             if (ownerWindow != null && ownerWindow.IsLoaded)
             {

@@ -33,31 +33,23 @@ namespace Cubic.Account
         }
     }
 
-    public class AccountInfo
+    public class AccountInfo : AcctIdInfo
     {
-        public AccountInfo()
+        public string Name { get; set; }
+        public bool IsLoginCheck { get; set; }
+    }
+
+    /// <summary>TradeCenter.GetAcctID 的结果（即登录的 AccountInfo）</summary>
+    public class AcctIdInfo
+    {
+        public AcctIdInfo()
         {
             Account = new AccountData();
         }
 
         public long InternalAcctId { get; set; }
         public string AcctID { get; set; }
-        public string Name { get; set; }
-        public bool IsLoginCheck { get; set; }
         public AccountData Account { get; set; }
-    }
-
-    /// <summary>TradeCenter.GetAcctID 的结果</summary>
-    public class AcctIdInfo
-    {
-        public long InternalAcctId { get; set; }
-        public string AcctID { get; set; }
-        public AccountData Account { get; set; }
-
-        public override string ToString()
-        {
-            return AcctID;
-        }
     }
 
     public class AccountData
@@ -145,21 +137,21 @@ namespace Cubic.Account.Position
         public long UsableQty
         {
             get { return _usableQty; }
-            set { Move(value - _usableQty, 0, 0); RaisePositionChanged(); }
+            set { _usableQty = value; RaisePositionChanged(); }
         }
 
         /// <summary>今日买入数量</summary>
         public long TdOpenQty
         {
             get { return _tdOpenQty; }
-            set { Move(0, value - _tdOpenQty, 0); RaisePositionChanged(); }
+            set { _tdOpenQty = value; RaisePositionChanged(); }
         }
 
         /// <summary>今日申赎已用数量</summary>
         public long ETFKnockQty
         {
             get { return _etfKnockQty; }
-            set { Move(0, 0, value - _etfKnockQty); RaisePositionChanged(); }
+            set { _etfKnockQty = value; RaisePositionChanged(); }
         }
 
         /// <summary>交易服务改动持仓（事件稍后由它引发）</summary>
@@ -210,12 +202,7 @@ namespace Cubic.Business
         /// <summary>内部账号对应的资金账号；未知时为 null</summary>
         public AcctIdInfo GetAcctID(long internalAcctId)
         {
-            AccountInfo account = AccountCenter.Instance.GetAccount(internalAcctId);
-            if (account == null)
-            {
-                return null;
-            }
-            return new AcctIdInfo { InternalAcctId = account.InternalAcctId, AcctID = account.AcctID, Account = account.Account };
+            return AccountCenter.Instance.GetAccount(internalAcctId);
         }
     }
 }

@@ -2,17 +2,13 @@
 // request and its answer, the arbitrage-case query, and the customer fee query. Plain data
 // classes; the in-process trade server reads and fills them.
 using System.Collections.Generic;
+using Cubic.Account;
 
 namespace ETFArbMessages
 {
     /// <summary>套利下单：OptStatus 2 为申购('A')/赎回('R')，其余为每个明细一笔限价委托</summary>
     public class ETFArbTRDOrderREQ
     {
-        public ETFArbTRDOrderREQ()
-        {
-            ETFOrderDetailsGroup = new ETFOrderDetails();
-        }
-
         /// <summary>0 = 新套利，由服务编号</summary>
         public int ArbitrageNo { get; set; }
         public int OptStatus { get; set; }
@@ -104,20 +100,10 @@ namespace ETFArbMessages
     {
         public QRYCustTradingFeeANS()
         {
-            CustTradingFeeGroup = new List<CustTradingFeeItem>();
+            CustTradingFeeGroup = new List<FeeData>();
         }
 
-        public List<CustTradingFeeItem> CustTradingFeeGroup { get; set; }
-    }
-
-    public class CustTradingFeeItem
-    {
-        public char BsType { get; set; }
-        public double CommisionRate { get; set; }
-        public char ExchID { get; set; }
-        public char FeeType { get; set; }
-        public string StkType { get; set; }
-        public string TradeType { get; set; }
-        public char ValueType { get; set; }
+        /// <summary>账户的费率行</summary>
+        public List<FeeData> CustTradingFeeGroup { get; set; }
     }
 }

@@ -88,7 +88,7 @@ namespace Cubic
             symbol.Market = QuotationCenter.QuotCenter.GetMarket(symbol.ExchID);
             foreach (string name in LevelNames)
             {
-                List<JsonElement> levels = Array(json, name).ToList();
+                List<JsonElement> levels = Array(json, name);
                 for (int i = 0; i < levels.Count; i++)
                 {
                     PropertyInfo property = typeof(SymbolBase).GetProperty(name + (i + 1));
@@ -139,7 +139,7 @@ namespace Cubic
             return account;
         }
 
-        private static IEnumerable<JsonElement> Array(JsonElement json, string name)
+        private static List<JsonElement> Array(JsonElement json, string name)
         {
             JsonElement array;
             return json.TryGetProperty(name, out array) ? array.EnumerateArray().ToList() : new List<JsonElement>();
@@ -188,10 +188,6 @@ namespace Cubic
             if (type == typeof(bool))
             {
                 return json.GetBoolean();
-            }
-            if (type == typeof(DateTime))
-            {
-                return json.GetDateTime();
             }
             if (type.IsEnum)
             {

@@ -42,19 +42,17 @@ namespace Cubic.Quotation
     /// <summary>订阅字段（只列出调用方用到的）</summary>
     public enum SymbolField
     {
-        Status = 17,
-        UpLimitPrice = 40,
-        DownLimitPrice = 41,
-        LastPrice = 43,
-        ClosePrice = 45,
-        SuspendedFlag = 46,
-        InnerVolume = 50,
-        OuterVolume = 51,
-        FundChange5Vol = 60,
-        BuyPrice1 = 65, BuyPrice2 = 66, BuyPrice3 = 67, BuyPrice4 = 68, BuyPrice5 = 69,
-        BuyQty1 = 70, BuyQty2 = 71, BuyQty3 = 72, BuyQty4 = 73, BuyQty5 = 74,
-        SellPrice1 = 75, SellPrice2 = 76, SellPrice3 = 77, SellPrice4 = 78, SellPrice5 = 79,
-        SellQty1 = 80, SellQty2 = 81, SellQty3 = 82, SellQty4 = 83, SellQty5 = 84
+        UpLimitPrice,
+        DownLimitPrice,
+        LastPrice,
+        ClosePrice,
+        InnerVolume,
+        OuterVolume,
+        FundChange5Vol,
+        BuyPrice1, BuyPrice2, BuyPrice3, BuyPrice4, BuyPrice5,
+        BuyQty1, BuyQty2, BuyQty3, BuyQty4, BuyQty5,
+        SellPrice1, SellPrice2, SellPrice3, SellPrice4, SellPrice5,
+        SellQty1, SellQty2, SellQty3, SellQty4, SellQty5
     }
 
     public class MarketInfo
@@ -101,12 +99,9 @@ namespace Cubic.Quotation
         public SymbolBase Symbol { get; private set; }
     }
 
-    /// <summary>合约行情。ServerCode = ExchID + Code，TradeCode = Code（除非另行设置）。</summary>
-    public class SymbolBase : ICloneable, INotifyPropertyChanged
+    /// <summary>合约行情。ServerCode = ExchID + Code，TradeCode = Code。</summary>
+    public class SymbolBase : INotifyPropertyChanged
     {
-        private string _serverCode;
-        private string _tradeCode;
-
         public SymbolBase()
         {
             MinuteBars = new List<ChartItem>();
@@ -120,14 +115,12 @@ namespace Cubic.Quotation
 
         public string ServerCode
         {
-            get { return _serverCode ?? ExchID + Code; }
-            set { _serverCode = value; }
+            get { return ExchID + Code; }
         }
 
         public string TradeCode
         {
-            get { return _tradeCode ?? Code; }
-            set { _tradeCode = value; }
+            get { return Code; }
         }
 
         public int Decimal { get; set; }
@@ -139,7 +132,6 @@ namespace Cubic.Quotation
         public char SuspendedFlag
         {
             get { return Status == SymbolStatus.Suspended ? 'T' : 'F'; }
-            set { Status = value == 'T' ? SymbolStatus.Suspended : SymbolStatus.Normal; }
         }
 
         public double LastPrice { get; set; }
@@ -272,7 +264,7 @@ namespace Cubic.Quotation
         public List<ETFSymbol> ETFSymbols { get; private set; }
         public List<MarketInfo> Markets { get; private set; }
 
-        public MarketInfo GetMarket(char exchId)
+        internal MarketInfo GetMarket(char exchId)
         {
             lock (_sync)
             {
@@ -340,7 +332,7 @@ namespace Cubic.Quotation
         }
 
         /// <summary>清空全部行情数据和订阅（测试用）</summary>
-        public void Clear()
+        internal void Clear()
         {
             lock (_sync)
             {
@@ -376,12 +368,11 @@ namespace Cubic.Quotation
     {
         private readonly HashSet<SymbolBase> _symbols = new HashSet<SymbolBase>();
 
+        /// <summary>不按字段过滤：合约的每次变化都通知</summary>
         public SubscribeProxy(SymbolField[] fields)
         {
-            Fields = fields;
         }
 
-        public SymbolField[] Fields { get; private set; }
         public EventHandler<UpdateEventArgs> Init { get; set; }
         public EventHandler<UpdateEventArgs> Update { get; set; }
         public bool IsDisposed { get; private set; }
@@ -415,11 +406,10 @@ namespace Cubic.Quotation
             Subscribe(symbols);
         }
 
-        /// <summary>callback 为 EventHandler&lt;UpdateEventArgs&gt; 时，订阅完成后调用一次</summary>
+        /// <summary>callback 不用：变化经 Update 通知</summary>
         public void SubscribeAsync(SymbolBase symbol, object callback)
         {
             Subscribe(new List<SymbolBase> { symbol });
-            Raise(callback as EventHandler<UpdateEventArgs>, symbol);
         }
 
         public void UnSubscribe(List<SymbolBase> symbols)
@@ -428,10 +418,7 @@ namespace Cubic.Quotation
             {
                 foreach (SymbolBase symbol in symbols)
                 {
-                    if (symbol != null)
-                    {
-                        _symbols.Remove(symbol);
-                    }
+                    _symbols.Remove(symbol);
                 }
             }
         }
@@ -466,7 +453,7 @@ namespace Cubic.Quotation
 
         private static void Raise(EventHandler<UpdateEventArgs> handler, SymbolBase symbol)
         {
-            if (handler != null && symbol != null)
+            if (handler != null)
             {
                 handler(symbol, new UpdateEventArgs(symbol));
             }

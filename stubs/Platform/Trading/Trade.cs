@@ -15,8 +15,7 @@ namespace Cubic.Trade
 {
     public enum OrderPriceType
     {
-        LimitPrice,
-        MarketPrice
+        LimitPrice
     }
 
     /// <summary>
@@ -152,11 +151,12 @@ namespace Cubic.Trade
     public class BatchOrderProxy : IDisposable, IRecordListener
     {
         private readonly long _internalAcctId;
+        private readonly long _batchSerialNo;
 
         public BatchOrderProxy(long internalAcctId, long batchSerialNo)
         {
             _internalAcctId = internalAcctId;
-            BatchSerialNo = batchSerialNo;
+            _batchSerialNo = batchSerialNo;
             Items = new List<BatchOrderProxyItemInfo>();
             List<OrderRecordBase> records;
             foreach (var line in TradeServer.Instance.AttachBatch(this, internalAcctId, batchSerialNo, out records))
@@ -175,7 +175,6 @@ namespace Cubic.Trade
 
         public event EventHandler<RecordChgEventArgs> RecordChgEvent;
 
-        public long BatchSerialNo { get; private set; }
         public List<BatchOrderProxyItemInfo> Items { get; private set; }
 
         public BatchOrderProxyItemInfo GetItem(char exchId, string stkId)
@@ -190,7 +189,7 @@ namespace Cubic.Trade
 
         void IRecordListener.OnRecord(OrderRecordBase record)
         {
-            if (record.InternalAcctId != _internalAcctId || record.BatchSerialNo != BatchSerialNo)
+            if (record.InternalAcctId != _internalAcctId || record.BatchSerialNo != _batchSerialNo)
             {
                 return;
             }
@@ -268,18 +267,13 @@ namespace Cubic.Trade
             }
         }
 
-        /// <summary>对剩余数量 DiffQty 在同一批次下一笔新委托（市价时按 "AT" 策略取价）</summary>
+        /// <summary>对剩余数量 DiffQty 在同一批次下一笔新限价委托</summary>
         public void FillOrder(OrderPriceType priceType, double price, char flag)
         {
             long qty = DiffQty;
             if (qty <= 0)
             {
                 return;
-            }
-            if (priceType == OrderPriceType.MarketPrice)
-            {
-                SymbolBase symbol = QuotationCenter.QuotCenter.GetSymbol(ExchID + StkID);
-                price = symbol == null ? 0 : OrderPrice.GetStrategyPrice(symbol, "AT", BSType, qty).Item1.Value;
             }
             TradeServer.Instance.PlaceOrder(_internalAcctId, _batchSerialNo, ExchID, StkID, BSType, qty, price);
         }
@@ -334,7 +328,7 @@ namespace Cubic.Trade.Tools
             RecordList.Clear();
             foreach (OrderRecordBase record in TradeServer.Instance.Attach(this, internalAcctId))
             {
-                if (Matches(record))
+                if (_condition(record))
                 {
                     RecordList.Add(record);
                 }
@@ -343,7 +337,7 @@ namespace Cubic.Trade.Tools
 
         void IRecordListener.OnRecord(OrderRecordBase record)
         {
-            if (record.InternalAcctId != _internalAcctId || !Matches(record))
+            if (record.InternalAcctId != _internalAcctId || !_condition(record))
             {
                 return;
             }
@@ -356,11 +350,6 @@ namespace Cubic.Trade.Tools
             {
                 handler(this, new RecordChgEventArgs(record));
             }
-        }
-
-        private bool Matches(OrderRecordBase record)
-        {
-            return _condition == null || _condition(record);
         }
     }
 }

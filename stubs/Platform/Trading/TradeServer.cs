@@ -13,6 +13,8 @@ using Cubic.Account.Position;
 using Cubic.Quotation;
 using ETFArbMessages;
 using Detail = ETFArbMessages.ETFArbTRDOrderREQ.ETFOrderDetails.ETFOrderDetailsItem;
+using CaseInfo = ETFArbMessages.QRYETFArbInfoANS.ETFArbitragingInfos.ETFArbitragingInfosItem;
+using CaseBatch = ETFArbMessages.QRYETFArbInfoANS.ETFArbBatchSerialNoGroup.ETFArbBatchSerialNoGroupItem;
 
 namespace Cubic.Trade
 {
@@ -42,18 +44,12 @@ namespace Cubic.Trade
             public List<Detail> Lines;
         }
 
+        /// <summary>一个套利：查询应答的信息行和批次行就是它的状态</summary>
         private sealed class ArbCase
         {
-            public long InternalAcctId;
-            public string AcctID;
-            public int ArbitrageNo;
-            public int ArbitrageType;
-            public char ExchID;
-            public string FundCode;
-            public long OrderQty;
+            public CaseInfo Info;
             public DateTime OrderTime;
-            public int OptStatus;
-            public readonly List<KeyValuePair<int, long>> Batches = new List<KeyValuePair<int, long>>();
+            public readonly List<CaseBatch> Batches = new List<CaseBatch>();
         }
 
         #region 入口
@@ -211,7 +207,7 @@ namespace Cubic.Trade
         private ETFArbTRDTradeOrderANS Order(ETFArbTRDOrderREQ request)
         {
             AccountInfo account = Account(request.InternalAcctId);
-            List<Detail> details = request.ETFOrderDetailsGroup == null ? new List<Detail>() : request.ETFOrderDetailsGroup.Items.ToList();
+            List<Detail> details = request.ETFOrderDetailsGroup.Items.ToList();
             DateTime now = Clock(request.ExchID);
             ArbCase arbCase;
             if (request.ArbitrageNo == 0)
@@ -219,20 +215,24 @@ namespace Cubic.Trade
                 // 新套利：当日编号；首个请求只有基金一行时为折价
                 arbCase = new ArbCase
                 {
-                    InternalAcctId = account.InternalAcctId,
-                    AcctID = account.AcctID,
-                    ArbitrageNo = _cases.Count(x => x.OrderTime.Date == now.Date) + 1,
-                    ArbitrageType = details.Count == 1 && details[0].StkID == request.StkID ? 1 : 0,
-                    ExchID = request.ExchID,
-                    FundCode = request.FundCode,
-                    OrderQty = request.OrderQty,
+                    Info = new CaseInfo
+                    {
+                        InternalAcctId = account.InternalAcctId,
+                        AcctID = account.AcctID,
+                        ArbitrageNo = _cases.Count(x => x.OrderTime.Date == now.Date) + 1,
+                        ArbitrageType = details.Count == 1 && details[0].StkID == request.StkID ? 1 : 0,
+                        ExchID = request.ExchID,
+                        FundCode = request.FundCode,
+                        OrderQty = request.OrderQty,
+                        OrderTime = now.ToString("yyyy-MM-dd HH:mm:ss")
+                    },
                     OrderTime = now
                 };
                 _cases.Add(arbCase);
             }
             else
             {
-                arbCase = _cases.LastOrDefault(x => x.ArbitrageNo == request.ArbitrageNo && x.InternalAcctId == request.InternalAcctId);
+                arbCase = _cases.LastOrDefault(x => x.Info.ArbitrageNo == request.ArbitrageNo && x.Info.InternalAcctId == request.InternalAcctId);
                 if (arbCase == null)
                 {
                     throw new ArgumentException("未知套利号: " + request.ArbitrageNo);
@@ -240,8 +240,8 @@ namespace Cubic.Trade
             }
             long batchSerialNo = ++_lastBatchNo;
             _batches[batchSerialNo] = new Batch { InternalAcctId = account.InternalAcctId, Lines = details };
-            arbCase.OptStatus = request.OptStatus;
-            arbCase.Batches.Add(new KeyValuePair<int, long>(request.OptStatus, batchSerialNo));
+            arbCase.Info.OptStatus = request.OptStatus;
+            arbCase.Batches.Add(new CaseBatch { ArbitrageNo = arbCase.Info.ArbitrageNo, OptStatus = request.OptStatus, BatchSerialNo = batchSerialNo });
             foreach (Detail detail in details)
             {
                 if (request.OptStatus == 2)
@@ -249,15 +249,14 @@ namespace Cubic.Trade
                     // 申赎先受理（NS），结果在应答之后才作为回报到达，如同交易所异步处理
                     OrderRecordBase record = NewRecord(account.InternalAcctId, batchSerialNo, detail.ExchID, detail.StkID, detail.BSType, 13, detail.OrderPrice, detail.OrderQty);
                     record.StatusCode = "NS";
-                    Detail accepted = detail;
-                    Defer(() => Run(() => CreateOrRedeem(record, accepted), 0));
+                    Defer(() => Run(() => CreateOrRedeem(record, detail), 0));
                 }
                 else
                 {
                     NewOrder(account.InternalAcctId, batchSerialNo, detail.ExchID, detail.StkID, detail.BSType, detail.OrderQty, detail.OrderPrice);
                 }
             }
-            return new ETFArbTRDTradeOrderANS { BatchSerialNo = batchSerialNo, ArbitrageNo = arbCase.ArbitrageNo };
+            return new ETFArbTRDTradeOrderANS { BatchSerialNo = batchSerialNo, ArbitrageNo = arbCase.Info.ArbitrageNo };
         }
 
         private QRYETFArbInfoANS QueryCases(long internalAcctId)
@@ -267,29 +266,10 @@ namespace Cubic.Trade
                 ETFArbitragingInfosGroup = new QRYETFArbInfoANS.ETFArbitragingInfos(),
                 ETFArbBatchSerialNoGroupGroup = new QRYETFArbInfoANS.ETFArbBatchSerialNoGroup()
             };
-            foreach (ArbCase arbCase in _cases.Where(x => x.InternalAcctId == internalAcctId && x.OrderTime.Date == Clock(x.ExchID).Date))
+            foreach (ArbCase arbCase in _cases.Where(x => x.Info.InternalAcctId == internalAcctId && x.OrderTime.Date == Clock(x.Info.ExchID).Date))
             {
-                answer.ETFArbitragingInfosGroup.Add(new QRYETFArbInfoANS.ETFArbitragingInfos.ETFArbitragingInfosItem
-                {
-                    AcctID = arbCase.AcctID,
-                    InternalAcctId = arbCase.InternalAcctId,
-                    ArbitrageNo = arbCase.ArbitrageNo,
-                    ArbitrageType = arbCase.ArbitrageType,
-                    ExchID = arbCase.ExchID,
-                    FundCode = arbCase.FundCode,
-                    OptStatus = arbCase.OptStatus,
-                    OrderQty = arbCase.OrderQty,
-                    OrderTime = arbCase.OrderTime.ToString("yyyy-MM-dd HH:mm:ss")
-                });
-                foreach (KeyValuePair<int, long> batch in arbCase.Batches)
-                {
-                    answer.ETFArbBatchSerialNoGroupGroup.Add(new QRYETFArbInfoANS.ETFArbBatchSerialNoGroup.ETFArbBatchSerialNoGroupItem
-                    {
-                        ArbitrageNo = arbCase.ArbitrageNo,
-                        OptStatus = batch.Key,
-                        BatchSerialNo = batch.Value
-                    });
-                }
+                answer.ETFArbitragingInfosGroup.Add(arbCase.Info);
+                answer.ETFArbBatchSerialNoGroupGroup.AddRange(arbCase.Batches);
             }
             return answer;
         }
@@ -300,16 +280,7 @@ namespace Cubic.Trade
             AccountInfo account = AccountCenter.Instance.GetAccount(internalAcctId);
             if (account != null)
             {
-                answer.CustTradingFeeGroup.AddRange(account.Account.Fees.Select(x => new CustTradingFeeItem
-                {
-                    BsType = x.BsType,
-                    CommisionRate = x.CommisionRate,
-                    ExchID = x.ExchID,
-                    FeeType = x.FeeType,
-                    StkType = x.StkType,
-                    TradeType = x.TradeType,
-                    ValueType = x.ValueType
-                }));
+                answer.CustTradingFeeGroup.AddRange(account.Account.Fees);
             }
             return answer;
         }
@@ -353,8 +324,7 @@ namespace Cubic.Trade
             record.KnockQty = record.OrderQty;
             record.TotalReckoningAmt = (buy ? -1 : 1) * record.OrderQty * price;
             record.StatusCode = "FL";
-            position.Move(buy ? 0 : -record.OrderQty, buy ? record.OrderQty : 0, 0);
-            _changedPositions.Add(position);
+            MovePosition(position, buy ? 0 : -record.OrderQty, buy ? record.OrderQty : 0, 0);
             _changedRecords.Add(record);
         }
 
@@ -403,10 +373,10 @@ namespace Cubic.Trade
                 long used = Math.Min(Need(constituent, units), Math.Max(Available(position), 0));
                 if (used > 0)
                 {
-                    MovePosition(position, 0, used);
+                    MovePosition(position, 0, 0, used);
                 }
             }
-            MovePosition(Position(internalAcctId, fund.TradeCode, fund.ExchID), units * etf.CreationRedemptionUnit, 0);
+            MovePosition(Position(internalAcctId, fund.TradeCode, fund.ExchID), units * etf.CreationRedemptionUnit, 0, 0);
             return true;
         }
 
@@ -419,10 +389,10 @@ namespace Cubic.Trade
             {
                 return false;
             }
-            MovePosition(fundPosition, -shares, shares);
+            MovePosition(fundPosition, -shares, 0, shares);
             foreach (ETFConstituent constituent in etf.Constituents.Where(x => x.ReplaceFlag == '0' || x.ReplaceFlag == '1'))
             {
-                MovePosition(Position(internalAcctId, constituent.StkID, constituent.ExchID), Need(constituent, units), 0);
+                MovePosition(Position(internalAcctId, constituent.StkID, constituent.ExchID), Need(constituent, units), 0, 0);
             }
             return true;
         }
@@ -451,9 +421,9 @@ namespace Cubic.Trade
             return record;
         }
 
-        private void MovePosition(SPositionRecord position, long usable, long etfKnock)
+        private void MovePosition(SPositionRecord position, long usable, long tdOpen, long etfKnock)
         {
-            position.Move(usable, 0, etfKnock);
+            position.Move(usable, tdOpen, etfKnock);
             _changedPositions.Add(position);
         }
 
