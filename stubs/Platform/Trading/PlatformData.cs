@@ -21,9 +21,10 @@ namespace Cubic
     {
         private static readonly string[] LevelNames = { "BuyPrice", "BuyQty", "SellPrice", "SellQty" };
 
-        /// <summary>读入数据文件（加到已有数据上，同 ServerCode 的合约被替换）</summary>
-        public static void Load(string jsonFile)
+        /// <summary>读入数据文件（加到已有数据上，同 ServerCode 的合约被替换），返回读入的合约</summary>
+        public static List<SymbolBase> Load(string jsonFile)
         {
+            List<SymbolBase> symbols = new List<SymbolBase>();
             using (JsonDocument document = JsonDocument.Parse(File.ReadAllText(jsonFile)))
             {
                 JsonElement root = document.RootElement;
@@ -49,7 +50,8 @@ namespace Cubic
                 }
                 foreach (JsonElement json in Array(root, "Symbols"))
                 {
-                    quotes.AddSymbol(ReadSymbol(new SymbolBase(), json));
+                    symbols.Add(ReadSymbol(new SymbolBase(), json));
+                    quotes.AddSymbol(symbols[symbols.Count - 1]);
                 }
                 foreach (JsonElement json in Array(root, "ETFs"))
                 {
@@ -61,12 +63,14 @@ namespace Cubic
                         etf.Constituents.Add(constituent);
                     }
                     quotes.AddSymbol(etf);
+                    symbols.Add(etf);
                 }
                 foreach (JsonElement json in Array(root, "Accounts"))
                 {
                     AccountCenter.Instance.AccountInfos.Add(ReadAccount(json));
                 }
             }
+            return symbols;
         }
 
         /// <summary>清空行情、账户、常量及交易服务的委托和套利（测试用）</summary>

@@ -3,7 +3,9 @@
 // fill at once against the five levels or stay working until a Publish crosses them, withdraws
 // cancel, creation/redemption checks and moves the positions, and the arbitrage cases of the day
 // are kept with their batches. State changes happen under one lock; the record events and
-// PositionChanged are raised afterwards, on the calling thread.
+// PositionChanged are raised afterwards, on the calling thread. A creation/redemption result comes
+// after the answer: it is posted to the caller's SynchronizationContext (else the thread pool) and
+// its events are raised there.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -289,12 +291,12 @@ namespace Cubic.Trade
 
         #region 委托与申赎
 
-        /// <summary>限价委托：卖超过可用（扣除挂着的卖单）、停牌、无行情时废单，否则挂单并试撮合</summary>
+        /// <summary>限价委托：卖超过可卖量（扣除挂着的卖单）、停牌、无行情时废单，否则挂单并试撮合</summary>
         private bool NewOrder(long internalAcctId, long batchSerialNo, char exchId, string stkId, char bsType, long qty, double price)
         {
             SymbolBase symbol = QuotationCenter.QuotCenter.GetSymbol(exchId + stkId);
             SPositionRecord position = Position(internalAcctId, stkId, exchId);
-            long sellable = position.UsableQty - _records.Where(x => x.StatusCode == "NS" && x.BSType == 'S' && x.InternalAcctId == internalAcctId
+            long sellable = Sellable(position) - _records.Where(x => x.StatusCode == "NS" && x.BSType == 'S' && x.InternalAcctId == internalAcctId
                 && x.ExchID == exchId && x.StkId == stkId).Sum(x => x.OrderQty);
             bool accepted = symbol != null && symbol.Status != SymbolStatus.Suspended && qty > 0 && price > 0
                 && (bsType == 'B' || (bsType == 'S' && qty <= sellable));
@@ -317,7 +319,7 @@ namespace Cubic.Trade
                 return;
             }
             SPositionRecord position = Position(record.InternalAcctId, record.StkId, record.ExchID);
-            if (!buy && record.OrderQty > position.UsableQty)
+            if (!buy && record.OrderQty > Sellable(position))
             {
                 return;
             }
@@ -380,16 +382,16 @@ namespace Cubic.Trade
             return true;
         }
 
-        /// <summary>赎回：基金可用须足额；基金可用减少、ETFKnockQty 增加，'0'/'1' 成份股可用增加</summary>
+        /// <summary>赎回：基金可赎回量（含当日买入）须足额；基金份额记入 ETFKnockQty，'0'/'1' 成份股可用增加</summary>
         private bool Redeem(long internalAcctId, ETFSymbol etf, SymbolBase fund, long units)
         {
             SPositionRecord fundPosition = Position(internalAcctId, fund.TradeCode, fund.ExchID);
             long shares = units * etf.CreationRedemptionUnit;
-            if (fundPosition.UsableQty < shares)
+            if (Available(fundPosition) < shares)
             {
                 return false;
             }
-            MovePosition(fundPosition, -shares, 0, shares);
+            MovePosition(fundPosition, 0, 0, shares);
             foreach (ETFConstituent constituent in etf.Constituents.Where(x => x.ReplaceFlag == '0' || x.ReplaceFlag == '1'))
             {
                 MovePosition(Position(internalAcctId, constituent.StkID, constituent.ExchID), Need(constituent, units), 0, 0);
@@ -445,6 +447,12 @@ namespace Cubic.Trade
         private static long Available(SPositionRecord position)
         {
             return position.UsableQty + position.TdOpenQty - position.ETFKnockQty;
+        }
+
+        /// <summary>可卖：不超过可用，也不超过申赎之后余下的数量</summary>
+        private static long Sellable(SPositionRecord position)
+        {
+            return Math.Min(position.UsableQty, Available(position));
         }
 
         private static long Need(ETFConstituent constituent, long units)
