@@ -1098,8 +1098,8 @@ namespace ETFArbitragingWindow
         {
             CurrentPriceInfo.BuyFundPriceStrategy = priceStrategy;
             CurrentPriceInfo.SellFundPriceStrategy = priceStrategy;
-            BuyFundPriceString = priceStrategy;
-            SellFundPriceString = priceStrategy;
+            BuyFundPriceString = GlobalConst.GetGlobalConst("PriceStrategy", priceStrategy).DisplayName;
+            SellFundPriceString = GlobalConst.GetGlobalConst("PriceStrategy", priceStrategy).DisplayName;
             CurrentPriceInfo.IsBuyPrice = false;
             CurrentPriceInfo.IsSellPrice = false;
             foreach (var arbitrage in this.NeedSettleArbitrages)
