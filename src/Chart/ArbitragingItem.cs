@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
@@ -42,6 +43,7 @@ namespace ETFArbitragingWindow.Chart
         private double top;
         private double dleft;
         public double dtop;
+        private Arbitrage _arbitrage;
 
         public ArbitragingItem()
         {
@@ -625,9 +627,20 @@ namespace ETFArbitragingWindow.Chart
         }
 
         /// <summary>
-        /// 套利组合
+        /// 套利组合；显示期间状态、收益和成本跟随它
         /// </summary>
-        public Arbitrage Arbitrage { get; set; }
+        public Arbitrage Arbitrage
+        {
+            get { return _arbitrage; }
+            set
+            {
+                _arbitrage = value;
+                SetBinding(OptStatusProperty, new Binding("OptStatus") { Source = value, Mode = BindingMode.OneWay });
+                SetBinding(ProfitProperty, new Binding("RealTimeEarningsPrice") { Source = value, Mode = BindingMode.OneWay });
+                SetBinding(EstimatesRealTimeEarningsProperty, new Binding("EstimatesRealTimeEarnings") { Source = value, Mode = BindingMode.OneWay });
+                SetBinding(CostProperty, new Binding("Cost") { Source = value, Mode = BindingMode.OneWay });
+            }
+        }
 
         /// <summary>
         /// 方向标记
