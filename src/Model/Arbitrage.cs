@@ -22,7 +22,7 @@ namespace ETFArbitragingWindow.Model
     /// </summary>
     public class Arbitrage : INotifyPropertyChanged, IDisposable
     {
-        #region Fields
+        #region 字段
         private readonly ObservableCollection<Arbitrage> _owner;
         private readonly Action<ObservableCollection<Arbitrage>> _statusChanged;
         private OptStatus _optStatus = OptStatus.Buying;
@@ -30,7 +30,7 @@ namespace ETFArbitragingWindow.Model
         private object _parentWindow;
         #endregion
 
-        #region Constructors
+        #region 构造函数
         /// <summary>
         /// 新套利；symbolId 为 ETF 的 ServerCode，orderQty 为申赎单位数
         /// </summary>
@@ -85,7 +85,7 @@ namespace ETFArbitragingWindow.Model
         }
         #endregion
 
-        #region Properties
+        #region 属性
         public DPFlag DPFlag { get; private set; }
         public long InternalAccountID { get; private set; }
         public AccountInfo AccountInfo { get; private set; }
@@ -205,6 +205,7 @@ namespace ETFArbitragingWindow.Model
                 return;
             }
             AROperater = arOperater;
+            OnPropertyChanged("AROperater");
             AddOperatingRecord(DPFlag == DPFlag.Premium ? Operating.Subscribe : Operating.Redemption);
             Advance(OptStatus.PurchasingOrRedeeming);
         }
@@ -375,7 +376,7 @@ namespace ETFArbitragingWindow.Model
         }
         #endregion
 
-        #region 窗口（仅以下方法引用 WPF 类型）
+        #region 操作记录与对话框
         public object GetParentWindow()
         {
             return _parentWindow;
