@@ -205,6 +205,7 @@ namespace Cubic.Trade
                     item.Records.Add(record);
                 }
             }
+            item.RaiseRecordsChanged();
             EventHandler<RecordChgEventArgs> handler = RecordChgEvent;
             if (handler != null)
             {
@@ -214,7 +215,7 @@ namespace Cubic.Trade
     }
 
     /// <summary>批次中的一行：目标数量与它的各笔委托</summary>
-    public class BatchOrderProxyItemInfo
+    public class BatchOrderProxyItemInfo : INotifyPropertyChanged
     {
         private readonly long _internalAcctId;
         private readonly long _batchSerialNo;
@@ -237,6 +238,8 @@ namespace Cubic.Trade
         public long OrderQty { get; private set; }
         public List<OrderRecordBase> Records { get; private set; }
 
+        public event PropertyChangedEventHandler PropertyChanged;
+
         public long TotalKnockQty
         {
             get { lock (Records) { return Records.Sum(x => x.KnockQty); } }
@@ -250,6 +253,17 @@ namespace Cubic.Trade
         public bool IsComplete
         {
             get { return TotalKnockQty >= OrderQty; }
+        }
+
+        /// <summary>记录有变：成交和差额随之变化（界面的表格绑定它们）</summary>
+        internal void RaiseRecordsChanged()
+        {
+            PropertyChangedEventHandler handler = PropertyChanged;
+            if (handler != null)
+            {
+                handler(this, new PropertyChangedEventArgs("TotalKnockQty"));
+                handler(this, new PropertyChangedEventArgs("DiffQty"));
+            }
         }
 
         /// <summary>未完成且没有挂单</summary>
