@@ -26,7 +26,7 @@ namespace ETFArbitragingWindow.Chart
         public double Middle { get; private set; }
 
         /// <summary>
-        /// 纵轴中间值到上、下边的距离；0 until InitBaseData runs
+        /// 纵轴中间值到上、下边的距离；InitBaseData 之前为 0
         /// </summary>
         public double MaxOffset { get; private set; }
 

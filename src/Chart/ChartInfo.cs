@@ -132,7 +132,7 @@ namespace ETFArbitragingWindow.Chart
         public double PerValueOfHeight { get; set; }
 
         /// <summary>
-        /// 每像素高度的价格，0 when the axis has no range yet
+        /// 每像素高度的价格；纵轴尚无范围时为 0
         /// </summary>
         public double PerHeightOfValue
         {
