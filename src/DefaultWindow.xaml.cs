@@ -1098,8 +1098,9 @@ namespace ETFArbitragingWindow
         {
             CurrentPriceInfo.BuyFundPriceStrategy = priceStrategy;
             CurrentPriceInfo.SellFundPriceStrategy = priceStrategy;
-            BuyFundPriceString = GlobalConst.GetGlobalConst("PriceStrategy", priceStrategy).DisplayName;
-            SellFundPriceString = GlobalConst.GetGlobalConst("PriceStrategy", priceStrategy).DisplayName;
+            var displayName = GlobalConst.GetGlobalConst("PriceStrategy", priceStrategy).DisplayName;
+            BuyFundPriceString = displayName;
+            SellFundPriceString = displayName;
             CurrentPriceInfo.IsBuyPrice = false;
             CurrentPriceInfo.IsSellPrice = false;
             foreach (var arbitrage in this.NeedSettleArbitrages)

@@ -50,8 +50,9 @@ namespace Cubic
                 }
                 foreach (JsonElement json in Array(root, "Symbols"))
                 {
-                    symbols.Add(ReadSymbol(new SymbolBase(), json));
-                    quotes.AddSymbol(symbols[symbols.Count - 1]);
+                    SymbolBase symbol = ReadSymbol(new SymbolBase(), json);
+                    quotes.AddSymbol(symbol);
+                    symbols.Add(symbol);
                 }
                 foreach (JsonElement json in Array(root, "ETFs"))
                 {
