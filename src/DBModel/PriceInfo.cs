@@ -19,7 +19,7 @@ namespace ETFArbitragingWindow.DBModel
         /// <summary>
         /// 上一次结构设置的是否为价格
         /// </summary>
-        public bool IsPrice { get; set; }
+        public bool IsBuyPrice { get; set; }
 
         /// <summary>
         /// 买市价段价轴序号

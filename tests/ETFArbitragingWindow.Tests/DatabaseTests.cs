@@ -32,6 +32,7 @@ namespace ETFArbitragingWindow.Tests
                     Save(today.AddHours(9.5), 1, Operating.Subscribe);
                     OPPORTUNE.Records.Insert(() => new OPPORTUNE { OpportuneTime = today.AddHours(9.6), DPFlag = 0 });
                     OPPORTUNE.Records.Insert(() => new OPPORTUNE { OpportuneTime = today.AddHours(9.7), DPFlag = 1 });
+                    PRICEINFO.Records.Insert(() => new PRICEINFO { SymbolID = "1510050", IsBuyPrice = true, BuyFundPrice = 1.2, SellFundPrice = 1.3, SellFundPriceStrategy = "AT" });
                 }
 
                 // 重开：表结构不再重建，数据仍在
@@ -48,6 +49,12 @@ namespace ETFArbitragingWindow.Tests
                     OPPORTUNE.Records.Insert(() => new OPPORTUNE { OpportuneTime = today.AddHours(11), DPFlag = 1 });
                     var opportune = Assert.Single(OPPORTUNE.Records.ToList());
                     Assert.Equal(today.AddHours(11), opportune.OpportuneTime);
+
+                    // 价格轴：是否为价格与价格、策略一并存取
+                    var priceInfo = Assert.Single(PRICEINFO.Records.ToList());
+                    Assert.True(priceInfo.IsBuyPrice);
+                    Assert.Equal(1.2, priceInfo.BuyFundPrice);
+                    Assert.Equal("AT", priceInfo.SellFundPriceStrategy);
                 }
             }
             finally
