@@ -453,9 +453,9 @@ namespace ETFArbitragingWindow
                 QRYETFArbInfoANS qryAns =
                     Cubic.GlobalInfo.RequestCenter.ReqCenter.Request(qryReq, (Cubic.Connection.Timeout)15000) as
                     QRYETFArbInfoANS;
-                // If either response group is null, the account gets no entry at all.
-                // SetNeedSettleArbitrages creates an empty one later when needed.
-                if (qryAns.ETFArbBatchSerialNoGroupGroup != null && qryAns.ETFArbitragingInfosGroup != null)
+                // With no answer, or if either response group is null, the account gets no entry at
+                // all. SetNeedSettleArbitrages creates an empty one later when needed.
+                if (qryAns != null && qryAns.ETFArbBatchSerialNoGroupGroup != null && qryAns.ETFArbitragingInfosGroup != null)
                 {
                     if (!_arbitrageDic.ContainsKey(account))
                     {
@@ -572,12 +572,11 @@ namespace ETFArbitragingWindow
             // The SymbolID setter already switches the symbol and subscribes through
             // NeedSettleArbitrageChanged. The lines below then repeat the lookup and subscription
             // for the same symbol.
-            SymbolID = string.IsNullOrEmpty(GlobalInfo.Config.SymbolID)
-                     ? ETFSymbols.First().ServerCode
-                     : GlobalInfo.Config.SymbolID;
+            // A saved Config.SymbolID that is no longer listed falls back to the first ETF.
+            SymbolID = ETFSymbols.Any(x => x.ServerCode == GlobalInfo.Config.SymbolID)
+                     ? GlobalInfo.Config.SymbolID
+                     : ETFSymbols.First().ServerCode;
 
-            // First throws when nothing matches, so a saved Config.SymbolID that is no longer
-            // listed ends construction with an exception. The null check below cannot be reached.
             _etfSymbol = QuotationCenter.QuotCenter.ETFSymbols.First(x => x.ServerCode == SymbolID);
             if (_etfSymbol == null)
             {
@@ -845,14 +844,15 @@ namespace ETFArbitragingWindow
                 return;
             }
 
-            // First throws for an unknown SymbolID, and Name is read before the null check, so
-            // that check never prevents an exception.
-            _etfSymbol = QuotationCenter.QuotCenter.ETFSymbols.First(x => x.ServerCode == SymbolID);
-            SelectedSymbolName = _etfSymbol.Name;
-            if (_etfSymbol == null)
+            // An unknown SymbolID is ignored: the window keeps its last valid symbol.
+            var etfSymbol = QuotationCenter.QuotCenter.ETFSymbols.FirstOrDefault(x => x.ServerCode == SymbolID);
+            if (etfSymbol == null)
             {
                 return;
             }
+
+            _etfSymbol = etfSymbol;
+            SelectedSymbolName = _etfSymbol.Name;
 
             _fundSymbol = QuotationCenter.QuotCenter.GetSymbol(_etfSymbol.TargetCode);
 
@@ -1507,13 +1507,11 @@ namespace ETFArbitragingWindow
             if (fundSymbol != null)
             {
                 FundChartProxy.SetSymbol(fundSymbol);
+                FundName = fundSymbol.Name + ":";
+                // The fund's decimal count sets the display format. For example, 3 gives "F3", so
+                // 1.2345 shows as "1.235".
+                forstr = "F" + fundSymbol.Decimal;
             }
-            // fundSymbol is used without a null check, so an ETF whose target symbol is unknown
-            // throws here. NeedSettleArbitrageChanged catches and logs it.
-            FundName = fundSymbol.Name + ":";
-            // The fund's decimal count sets the display format. For example, 3 gives "F3", so
-            // 1.2345 shows as "1.235".
-            forstr = "F" + fundSymbol.Decimal;
             // IOPV, premium and discount series are separate quote symbols formed from the ETF
             // code with the suffix "I", "A" or "R".
             var iopv = QuotationCenter.QuotCenter.GetSymbol(_etfSymbol.ServerCode + "I");
@@ -1784,8 +1782,7 @@ namespace ETFArbitragingWindow
                 {
                     FundData.Datas.Clear();
                     // The day open goes at index 0, ahead of the minute closes, so index i + 1 is
-                    // minute i. The mouse readout uses the proxy's DataSource directly, not this
-                    // list.
+                    // minute i, as on the chart and in the mouse readout.
                     FundData.Datas.Add(FundChartProxy.DayOpenPrice);
                     for (int i = 0; i < FundChartProxy.DataSource.Count; i++)
                     {
@@ -2042,7 +2039,9 @@ namespace ETFArbitragingWindow
                         }
                     }
 
-                    if (DictDiscountDiffs != null)
+                    // Discount minutes are added only once its history is loaded, which happens
+                    // while the dictionary is still empty.
+                    if (DictDiscountDiffs != null && DictDiscountDiffs.Count > 0)
                     {
                         double discountDiff = CalcDiscountDiff();
                         if (DictDiscountDiffs.Keys.Contains(NowTime))
@@ -2087,8 +2086,9 @@ namespace ETFArbitragingWindow
                     RefreshChart();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                GlobalInfo.PlatformProxy.LogErrMsg(ex);
             }
         }
 
@@ -2238,14 +2238,14 @@ namespace ETFArbitragingWindow
             }
 
             CurrentTime = MainChartHost.ChartInfo.XAxisInfo.TimeValue[timeValue].ToShortTimeString();
-            if (timeValue < FundChartProxy.DataSource.Count)
+            if (timeValue < FundData.Datas.Count)
             {
-                FundText = FundChartProxy.DataSource[timeValue].ClosePrice.ToString(forstr);
+                FundText = FundData.Datas[timeValue].ToString(forstr);
             }
 
-            if (timeValue < IOPVChartProxy.DataSource.Count)
+            if (timeValue < IOPVData.Datas.Count)
             {
-                IOPVText = IOPVChartProxy.DataSource[timeValue].ClosePrice.ToString("F6");
+                IOPVText = IOPVData.Datas[timeValue].ToString("F6");
             }
 
             if (timeValue < PremiumData.Datas.Count)
