@@ -317,6 +317,11 @@ namespace ETFArbitragingWindow.Model
             // Blocks for up to 15000 ms. The batch number in the answer links later order records
             // to this request.
             var message = BusinessCenter.RequestCenter.Request(request, 15000) as ETFArbTRDTradeOrderANS;
+            if (message == null)
+            {
+                MessageBox.Show("申赎委托失败：交易服务器无应答");
+                return false;
+            }
             _batchSerialNo = (long)message.BatchSerialNo;
             // Tracking starts only once the batch number is known, because the filter depends on
             // it. Replacing RecordList raises PropertyChanged for the view.
@@ -386,7 +391,7 @@ namespace ETFArbitragingWindow.Model
                     }
                 }
             }
-            this.TotalQty = totalQty == int.MaxValue || totalQty < 0 ? 0 : totalQty;
+            this.TotalQty = totalQty == long.MaxValue || totalQty < 0 ? 0 : totalQty;
             long cansubscriptqty = long.MaxValue;    // 可申购基准单位数
             long tempCansubscriptqty;
             long cancreateMinshu = int.MaxValue;    // 可申购总量
