@@ -566,6 +566,9 @@ namespace ETFArbitragingWindow
             this.FundPriceString = arbitrage.GetIsPrice() ?
                                    arbitrage.GetFundPrice().ToString() :
                                    arbitrage.GetFundPriceStrategy();
+            // The getter already reads the new case, so the setter may return early; the change is
+            // raised here for the new case.
+            this.OnPropertyChanged("FundPriceString");
 
             if(!isNewDiff)
                 return;
