@@ -354,9 +354,9 @@ namespace ETFArbitragingWindow.Chart
                         }
                         else
                         {
-                            // IndexOf returns -1 for a minute inside the range but missing from
-                            // the axis, which puts the marker one PerWidth left of Left.
-                            index = this.ChartInfo.XAxisInfo.TimeValue.IndexOf(time);
+                            // A minute inside the range but missing from the axis (the midday
+                            // break) takes the next axis minute.
+                            index = this.ChartInfo.XAxisInfo.TimeValue.FindIndex(x => x >= time);
                         }
                         // Centres the ellipse on the minute slot: with Left 40, index 3, PerWidth
                         // 2 and a desired width 8, left is 40 + 6 - 4 = 42.
@@ -371,7 +371,7 @@ namespace ETFArbitragingWindow.Chart
                         }
                         // The right and bottom clamps subtract the ellipse's Width and Height, not
                         // DesiredSize, so they depend on sizes set in the template.
-                        if (left > this.ChartInfo.XAxisInfo.Right)
+                        if (left > this.ChartInfo.XAxisInfo.Right - this.MyEllipse.Width)
                         {
                             left = this.ChartInfo.XAxisInfo.Right - this.MyEllipse.Width;
                         }
@@ -380,7 +380,7 @@ namespace ETFArbitragingWindow.Chart
                         {
                             top = 0;
                         }
-                        if (top > this.ChartInfo.YAxisInfo.Bottom)
+                        if (top > this.ChartInfo.YAxisInfo.Bottom - this.MyEllipse.Height)
                         {
                             top = this.ChartInfo.YAxisInfo.Bottom - this.MyEllipse.Height;
                         }
@@ -427,7 +427,7 @@ namespace ETFArbitragingWindow.Chart
                             double yOfText = top + MyEllipse.Height + arrowheight;
                             // Below the marker, the label is kept inside the plot by moving it up
                             // to Bottom less its own height.
-                            if (yOfText > this.ChartInfo.YAxisInfo.Bottom)
+                            if (yOfText + MyTextBlock.DesiredSize.Height > this.ChartInfo.YAxisInfo.Bottom)
                             {
                                 yOfText = this.ChartInfo.YAxisInfo.Bottom - MyTextBlock.DesiredSize.Height;
                             }

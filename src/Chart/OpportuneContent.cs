@@ -13,7 +13,7 @@ namespace ETFArbitragingWindow.Chart
     public class OpportuneContent : Canvas
     {
         public static readonly DependencyProperty ChartInfoProperty =
-            DependencyProperty.Register("ChartInfo", typeof(ChartInfo), typeof(OpportuneContent), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault | FrameworkPropertyMetadataOptions.Journal, new PropertyChangedCallback((x, y) =>
+            DependencyProperty.Register("ChartInfo", typeof(ChartInfo), typeof(OpportuneContent), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault | FrameworkPropertyMetadataOptions.Journal | FrameworkPropertyMetadataOptions.AffectsRender, new PropertyChangedCallback((x, y) =>
             {
             })));
 
@@ -63,11 +63,10 @@ namespace ETFArbitragingWindow.Chart
                         double top = ChartInfo.YAxisInfo.Bottom - item.ActualHeight;
                         item.SetValue(Canvas.LeftProperty, x);
                         item.SetValue(Canvas.TopProperty, top);
+                        item.Visibility = Visibility.Visible;
                     }
                     else
                     {
-                        // Nothing in this method sets the item back to Visible, even if its time
-                        // matches on a later render.
                         item.Visibility = Visibility.Hidden;
                     }
                 }
