@@ -40,7 +40,7 @@ namespace ETFArbitragingWindow.Model
         private double _applyCashReplaceTotalAmt;       // 申购/赎回现金替代总金额 （不含ETF跟踪误差金额）
         private Basket _basket;                         // 有可能会被替换掉，不能使用readonly修饰
         private SymbolBase _fundSymbol;                 //基金合约
-        private SPositionRecord SPositionRecord;
+        private SPositionRecord _fundPosition;
         #endregion
 
         #region 属性
@@ -154,18 +154,18 @@ namespace ETFArbitragingWindow.Model
 
             // Amounts come from the first matching entry in RecordList, not from the incoming
             // record. Nothing is updated until RecordList holds one.
-            OrderRecordBase containsRecord = RecordList.FirstOrDefault(x => x.StkId == _etfSymbol.TradeCode && x.ExchID == _etfSymbol.ExchID);
-            if (containsRecord == null)
+            OrderRecordBase etfRecord = RecordList.FirstOrDefault(x => x.StkId == _etfSymbol.TradeCode && x.ExchID == _etfSymbol.ExchID);
+            if (etfRecord == null)
             {
                 return;
             }
 
-            TotalReckoningAmt = (double)containsRecord.TotalReckoningAmt;
+            TotalReckoningAmt = etfRecord.TotalReckoningAmt;
             // Creation: |reckoning| − max(diff, 0). Redemption: |reckoning| + min(diff, 0). E.g.
             // reckoning −100000 with diff 3000 gives 97000 for a creation. A redemption of 100000
             // with diff −3000 also gives 97000. This replaces the commission estimate set in the
             // constructor.
-            KnockFee = _bsType == 'A' ? Math.Abs(Math.Abs((double)containsRecord.TotalReckoningAmt)- Math.Max(_arbitrage.EstimatesCashDiffAmt, 0)) : Math.Abs(Math.Abs((double)containsRecord.TotalReckoningAmt) + Math.Min(_arbitrage.EstimatesCashDiffAmt, 0)); // 预估成交金额 = |b中的ETF申赎清单总金额- 调平总金额|
+            KnockFee = _bsType == 'A' ? Math.Abs(Math.Abs(etfRecord.TotalReckoningAmt)- Math.Max(_arbitrage.EstimatesCashDiffAmt, 0)) : Math.Abs(Math.Abs(etfRecord.TotalReckoningAmt) + Math.Min(_arbitrage.EstimatesCashDiffAmt, 0)); // 预估成交金额 = |b中的ETF申赎清单总金额- 调平总金额|
             _arbitrage.RefreshEstimatesRealTimeEarnings();
 
 
@@ -196,7 +196,7 @@ namespace ETFArbitragingWindow.Model
             _bsType = arbitrage.GetARBSType();
             _internalAcctID = arbitrage.InternalAccountID;
             _fundSymbol = arbitrage.FundSymbol;
-            SPositionRecord = (arbitrage.CNAcctId.Account.Position as SAcctPosition)
+            _fundPosition = (arbitrage.CNAcctId.Account.Position as SAcctPosition)
                 .GetRecord(_fundSymbol.TradeCode, _fundSymbol.ExchID);
             _basket = arbitrage.Basket;
 
@@ -302,7 +302,7 @@ namespace ETFArbitragingWindow.Model
 
             var request = new ETFArbTRDOrderREQ
             {
-                OptStatus = 2,
+                OptStatus = (int)OptStatus.PurchasingOrRedeeming,
                 OrderFlag = 'N',
                 OrderQty = _orderQty,
                 ETFOrderDetailsGroup = details,
@@ -322,7 +322,7 @@ namespace ETFArbitragingWindow.Model
                 MessageBox.Show("申赎委托失败：交易服务器无应答");
                 return false;
             }
-            _batchSerialNo = (long)message.BatchSerialNo;
+            _batchSerialNo = message.BatchSerialNo;
             // Tracking starts only once the batch number is known, because the filter depends on
             // it. Replacing RecordList raises PropertyChanged for the view.
             _recordQueryTool =
@@ -393,8 +393,8 @@ namespace ETFArbitragingWindow.Model
             }
             this.TotalQty = totalQty == long.MaxValue || totalQty < 0 ? 0 : totalQty;
             long cansubscriptqty = long.MaxValue;    // 可申购基准单位数
-            long tempCansubscriptqty;
-            long cancreateMinshu = int.MaxValue;    // 可申购总量
+            long itemUnits;
+            long cashLimitedUnits = int.MaxValue;    // 可申购总量
 
             double gapAmt = 0;    // 跟踪误差总金额
             double basketAmt = 0;    // 一篮子需申购总金额
@@ -408,10 +408,10 @@ namespace ETFArbitragingWindow.Model
                         {
                             // Integer division, e.g. 25,500 / 1,000 → 25 units. Items with
                             // ExecuteBaseQty 0 or a negative result do not limit it.
-                            tempCansubscriptqty = item.CanSubscriptQty / item.ExecuteBaseQty;     // T日可申购基准单位量 = T日可申购成分股总量/SOD单份ETF基准成分股数量
-                            if (tempCansubscriptqty >= 0)
+                            itemUnits = item.CanSubscriptQty / item.ExecuteBaseQty;     // T日可申购基准单位量 = T日可申购成分股总量/SOD单份ETF基准成分股数量
+                            if (itemUnits >= 0)
                             {
-                                cansubscriptqty = Math.Min(cansubscriptqty, tempCansubscriptqty);
+                                cansubscriptqty = Math.Min(cansubscriptqty, itemUnits);
                             }
                         }
                     } else if (item.ReplaceFlag == '1') // 退补替代
@@ -439,16 +439,16 @@ namespace ETFArbitragingWindow.Model
             var gap = basketAmt - _etfSymbol.MaxCashRatio * basketValue;
             if (gap > 0)
             {
-                cancreateMinshu = (int)(gapAmt / gap);
+                cashLimitedUnits = (int)(gapAmt / gap);
             }
 
             // Without a positive gap the value stays int.MaxValue and becomes 0 here, which makes
             // the creatable units 0.
-            if (cancreateMinshu == int.MaxValue)
+            if (cashLimitedUnits == int.MaxValue)
             {
-                cancreateMinshu = 0;
+                cashLimitedUnits = 0;
             }
-            cansubscriptqty = Math.Min(cansubscriptqty, cancreateMinshu);
+            cansubscriptqty = Math.Min(cansubscriptqty, cashLimitedUnits);
 
             // 验证当前股票真正可申购量
             while (cansubscriptqty > 0)
@@ -472,7 +472,7 @@ namespace ETFArbitragingWindow.Model
             this.CanSubscriptQty = cansubscriptqty;
 
             double mustAmt = 0;         // 必须现金替代总金额（考虑跟踪误差）
-            double withinExecuteQty = 0;     
+            double shortfallCashAmt = 0;     
             lock (_basket.AllBasketItems)
             {
                 foreach (BasketItem item in _basket.AllBasketItems)
@@ -490,24 +490,24 @@ namespace ETFArbitragingWindow.Model
                         // 5,500.
                         if (item.ExecuteBaseQty * CanSubscriptQty - item.CanSubscriptQty > 0)   // 申购可能会是负值
                         {
-                            withinExecuteQty += item.Symbol.ClosePrice * (1 + item.PremiumRate) * (item.ExecuteBaseQty*CanSubscriptQty - item.CanSubscriptQty);
+                            shortfallCashAmt += item.Symbol.ClosePrice * (1 + item.PremiumRate) * (item.ExecuteBaseQty*CanSubscriptQty - item.CanSubscriptQty);
                             // 退补替代金额*现价折溢价比+ SOD*外延标志 *（SOD单份ETF基准成分股数量* CNAV 单个申赎单位ETF基金份额参考净值CS，若该成份股此前已经申购T日可申购成份股总量）
                         }
                     }
                 }
-                RequiredUsableAmt = mustAmt + withinExecuteQty;
+                RequiredUsableAmt = mustAmt + shortfallCashAmt;
                 // Sum of the per-item amounts plus ExternalTotalAmount for each ordered unit.
                 ApplyCashReplaceTotalAmt = _basket.AllBasketItems.Sum(p => p.ApplyCashReplaceAmt) + _etfSymbol.ExternalTotalAmount * _orderQty;
             }
 
             // 可赎回数量 默认只有成份股能赎回
             // 前面是赎回的可能性，后面是在替换时的情况
-            if (SPositionRecord != null)
+            if (_fundPosition != null)
             {
                 // Redeemable fund shares are usable + opened today − already used by ETF orders.
                 // Without a position record, the redemption figures keep their previous values.
-                this.CanRedeemQty = SPositionRecord.UsableQty + SPositionRecord.TdOpenQty -
-                                    SPositionRecord.ETFKnockQty;  
+                this.CanRedeemQty = _fundPosition.UsableQty + _fundPosition.TdOpenQty -
+                                    _fundPosition.ETFKnockQty;  
                 if (_etfSymbol.CreationRedemptionUnit == 0)
                 {
                     GlobalInfo.PlatformProxy.LogErrMsg("_etfSymbol.CreationRedemptionUnit == 0");
@@ -515,7 +515,7 @@ namespace ETFArbitragingWindow.Model
                 // Integer division, e.g. 2,500,000 / 1,000,000 → 2 units. A zero CU is logged and
                 // yields 0.
                 this.CanRedeemUnit = _etfSymbol.CreationRedemptionUnit == 0 ? 0 : CanRedeemQty/_etfSymbol.CreationRedemptionUnit;
-                this.SellUsedQty = SPositionRecord.UsableQty;  //正常的赎回
+                this.SellUsedQty = _fundPosition.UsableQty;  //正常的赎回
             }
             // Shares still missing for the order, negative when there is a surplus. E.g. 3 ×
             // 1,000,000 − 2,500,000 = 500,000.
@@ -552,12 +552,11 @@ namespace ETFArbitragingWindow.Model
         {
             // True when n units fit. Any required '0' item that is short fails at once. Otherwise
             // the cash needed must not exceed MaxCashRatio of n × unit value. Zero always passes.
-            bool verifiSuccess = false;
             if (cansubscriptqty == 0)
             {
                 return true;
             }
-            double mustAmt = 0, createMinshu;
+            double mustAmt = 0, totalNetValue;
             lock (_basket.AllBasketItems)
             {
                 foreach (BasketItem item in _basket.AllBasketItems)
@@ -593,9 +592,8 @@ namespace ETFArbitragingWindow.Model
                 unitETFNetValue = _etfSymbol.NAVperCU;      // 上海可以直接使用NAV，也可以CUNAV。NAVperCU = NAV * AmtPerCU
             }
             // E.g. mustAmt 120,000 / (2 × 300,000) = 0.2, which passes against a ratio of 0.5.
-            createMinshu = cansubscriptqty*unitETFNetValue;
-            verifiSuccess = mustAmt / createMinshu <= _etfSymbol.MaxCashRatio; //（强制替代成分股现金替代 + 强制替代非成分股现金替代）/申购基准份数SOD * CNAV <= maxcashratio
-            return verifiSuccess;
+            totalNetValue = cansubscriptqty*unitETFNetValue;
+            return mustAmt / totalNetValue <= _etfSymbol.MaxCashRatio; //（强制替代成分股现金替代 + 强制替代非成分股现金替代）/申购基准份数SOD * CNAV <= maxcashratio
         }
 
         public void Dispose()

@@ -36,7 +36,7 @@ namespace ETFArbitragingWindow.Model
         /// </summary>
         public Arbitrage(DPFlag dpFlag, long internalAcctId, string symbolId, int orderQty, PriceInfo priceInfo,
                          ObservableCollection<Arbitrage> owner, Action<ObservableCollection<Arbitrage>> statusChanged)
-            : this(dpFlag, internalAcctId, symbolId, (long)orderQty, priceInfo, owner)
+            : this(dpFlag, internalAcctId, symbolId, orderQty, priceInfo, owner)
         {
             _statusChanged = statusChanged;
         }
@@ -52,7 +52,7 @@ namespace ETFArbitragingWindow.Model
             OrderTime = DateTimeHelper.ToDateTime(item.OrderTime);
             var stage = (OptStatus)item.OptStatus;
             OptStatus = stage;
-            Func<OptStatus, long> batchOf = x => batchSerialNos.FirstOrDefault(b => b.ArbitrageNo == ArbitrageNo && b.OptStatus == (int)x).BatchSerialNo;
+            Func<OptStatus, long> batchOf = status => batchSerialNos.FirstOrDefault(b => b.ArbitrageNo == ArbitrageNo && b.OptStatus == (int)status).BatchSerialNo;
 
             bool isPremium = DPFlag == DPFlag.Premium;
             AttachLeg(isPremium, batchOf(OptStatus.Buying));

@@ -28,7 +28,7 @@ namespace ETFArbitragingWindow.Model
             // RefreshQty must run first because the cash amount reads ExecuteQty and GapQty.
             RefreshQty();
             UpdateApplyCashReplaceAmt();
-            if (IsOrderQtyLock == false) return;
+            if (!IsOrderQtyLock) return;
             // Flags 2, 3 and 4 lock the quantity, so the item starts unchecked and cannot be
             // checked. The uncheck comes before the disable for the same reason as in Item.
             IsAllowQtyModify = false;
@@ -195,7 +195,7 @@ namespace ETFArbitragingWindow.Model
                     // every record failed, LastOrderPrice keeps its old value.
                     var lastOrder = _item.Records.OrderByDescending(x => x.OrigSerialNo).FirstOrDefault(x => x.StatusCode != "NF");
                     if (lastOrder != null)
-                        LastOrderPrice = (double)lastOrder.OrderPrice;
+                        LastOrderPrice = lastOrder.OrderPrice;
                     if (_item.IsComplete)
                     {
                         // Uncheck before disabling the change flag. The IsChecked setter ignores
@@ -276,8 +276,7 @@ namespace ETFArbitragingWindow.Model
                 // E.g. 500 + 200 - 100 = 600. Needing 3000 gives a gap of 2400, and a supply of
                 // 3000 or more gives a gap of 0.
                 CanSubscriptQty = SPosition.UsableQty + SPosition.TdOpenQty - SPosition.ETFKnockQty ;
-                var gapQty = _basket.OrderQty*ExecuteBaseQty - CanSubscriptQty;
-                GapQty = Math.Max(0, gapQty);
+                GapQty = Math.Max(0, _basket.OrderQty*ExecuteBaseQty - CanSubscriptQty);
             }
             else
             {
@@ -299,7 +298,7 @@ namespace ETFArbitragingWindow.Model
                 IsAllowQtyModify = false;
             }
             // A complete Item locks the row as done with status '2'.
-            if (Item == null || Item.IsComplete == false) return;
+            if (Item == null || !Item.IsComplete) return;
             IsChecked = false;
             IsCheckedChangeEnable = false;
             _isCheckEnableCache = false;
@@ -324,14 +323,14 @@ namespace ETFArbitragingWindow.Model
         }
 
         //當此股票的委託回覆後
-        internal void OrderInfoUpdate(OrderRecordBase record,bool isfill = false)
+        internal void OrderInfoUpdate(OrderRecordBase record,bool isAutoFill = false)
         {
             // NF marks status '3' and clears the last price. A complete Item below overrides any
             // status with '2'.
             switch (record.StatusCode)
             {
                 case "NS":
-                    LastOrderPrice = (double) record.OrderPrice;
+                    LastOrderPrice = record.OrderPrice;
                     Status = '1';
                     break;
                 case "NF":
@@ -352,10 +351,10 @@ namespace ETFArbitragingWindow.Model
             }
             else if (Item != null && Item.IsComplete == false)
             {
-                if (isfill)
+                if (isAutoFill)
                 {
-                    // Re-prices the rest of the order only on a fill report with DS, then restarts
-                    // the withdraw interval.
+                    // With auto fill on, the rest of the order is refilled when its withdraw (DS)
+                    // arrives, and the withdraw interval starts again.
                     if (record.StatusCode == "DS")
                     {
                         Item.FillOrder(OrderPriceType.LimitPrice, GetAutoFillPrice(), ' ');
@@ -430,9 +429,6 @@ namespace ETFArbitragingWindow.Model
         #region INotifyPropertyChanged 成員
 
         public event PropertyChangedEventHandler PropertyChanged;
-        #endregion
-
-        #region INotifyPropertyChanged 成員
 
         [Annotations.NotifyPropertyChangedInvocator]
         protected virtual void OnPropertyChanged(string propertyName)

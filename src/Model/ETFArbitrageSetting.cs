@@ -25,9 +25,7 @@ namespace ETFArbitragingWindow.Model
             SellStockWithdrawInterval = 5;
             SellFundWithdrawInterval = 5;
 
-            // IsBuyFundAutoFill is set twice and IsBuyStkAutoFill is never set here, so it stays
-            // at the bool default, false.
-            IsBuyFundAutoFill = false;
+            IsBuyStkAutoFill = false;
             IsSellStkAutoFill = false;
             IsBuyFundAutoFill = false;
             IsSellFundAutoFill = false;
