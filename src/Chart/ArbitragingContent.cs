@@ -13,12 +13,12 @@ namespace ETFArbitragingWindow.Chart
         public static readonly DependencyProperty ChartInfoProperty = DependencyProperty.Register("ChartInfo", typeof(ChartInfo), typeof(ArbitragingContent),
             new FrameworkPropertyMetadata(null,
                       FrameworkPropertyMetadataOptions.BindsTwoWayByDefault | FrameworkPropertyMetadataOptions.Journal,
-                      new PropertyChangedCallback((x, y) => { ArbitragingContent dc = x as ArbitragingContent; dc.InvalidateMeasure(); })));
+                      new PropertyChangedCallback((x, y) => { ArbitragingContent content = x as ArbitragingContent; content.InvalidateMeasure(); })));
 
         public static readonly DependencyProperty ChartDataProperty = DependencyProperty.Register("ChartData", typeof(ChartData), typeof(ArbitragingContent),
             new FrameworkPropertyMetadata(null,
                       FrameworkPropertyMetadataOptions.BindsTwoWayByDefault | FrameworkPropertyMetadataOptions.Journal,
-                      new PropertyChangedCallback((x, y) => { ArbitragingContent dc = x as ArbitragingContent; dc.InvalidateMeasure(); })));
+                      new PropertyChangedCallback((x, y) => { ArbitragingContent content = x as ArbitragingContent; content.InvalidateMeasure(); })));
 
         static ArbitragingContent()
         {
@@ -47,9 +47,7 @@ namespace ETFArbitragingWindow.Chart
                         if (child.isFirst)
                         {
                             child.isFirst = false;
-                            // ref is only passed through here. GetInitPoint changes the item's
-                            // field, not the reference.
-                            GetInitPoint(ref child);
+                            ApplyStackOffset(child);
                         }
                     }
                 }
@@ -61,7 +59,7 @@ namespace ETFArbitragingWindow.Chart
         /// The index counts only the ArbitragingItem children that come before arbItem. If arbItem
         /// is missing, the index equals the total item count.
         /// </summary>
-        private void GetInitPoint(ref ArbitragingItem arbItem)
+        private void ApplyStackOffset(ArbitragingItem arbItem)
         {
             int index = 0;
             for (int i = 0; i < this.InternalChildren.Count; i++)

@@ -23,13 +23,13 @@ namespace ETFArbitragingWindow.Chart
         /// </summary>
         public int dupNo;
         /// <summary>
-        /// 每个的拖动距离
+        /// 详情面板与执行按钮的间距
         /// </summary>
-        private double relationdiff = 5;
+        private double detailGap = 5;
         /// <summary>
         /// 箭头高度
         /// </summary>
-        private double arrowheight = 15;
+        private double arrowHeight = 15;
         /// <summary>
         /// 拖拉距离
         /// </summary>
@@ -41,8 +41,8 @@ namespace ETFArbitragingWindow.Chart
 
         private double left;
         private double top;
-        private double dleft;
-        public double dtop;
+        private double buttonLeft;
+        public double buttonTop;
         private Arbitrage _arbitrage;
 
         public ArbitragingItem()
@@ -57,43 +57,43 @@ namespace ETFArbitragingWindow.Chart
           new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault | FrameworkPropertyMetadataOptions.Journal
               , (x, y) =>
               {
-                  ArbitragingItem value = x as ArbitragingItem;
+                  ArbitragingItem item = x as ArbitragingItem;
                   // Both a zero price and a NaN price hide the whole item; a null price leaves it
                   // visible, though ResetPosition then skips placement.
-                  if (value.Price == 0 && value.Price.HasValue)
+                  if (item.Price == 0)
                   {
-                      value.Visibility = Visibility.Hidden;
+                      item.Visibility = Visibility.Hidden;
                   }
-                  else if (value.Price.HasValue && double.IsNaN(value.Price.Value))
+                  else if (item.Price.HasValue && double.IsNaN(item.Price.Value))
                   {
-                      value.Visibility = Visibility.Hidden;
+                      item.Visibility = Visibility.Hidden;
                   }
                   else
-                      value.Visibility = Visibility.Visible;
+                      item.Visibility = Visibility.Visible;
               }));
 
         public static readonly DependencyProperty ChartInfoProperty =
             DependencyProperty.Register("ChartInfo", typeof(ChartInfo), typeof(ArbitragingItem),
             new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault | FrameworkPropertyMetadataOptions.Journal, (x, y) =>
             {
-                ArbitragingItem value = x as ArbitragingItem;
+                ArbitragingItem item = x as ArbitragingItem;
                 // A new chart info or data only invalidates measure; the positions are recomputed
                 // when ArrangeOverride calls ResetPosition.
-                value.InvalidateMeasure();
+                item.InvalidateMeasure();
             }));
 
         public static readonly DependencyProperty ChartDataProperty =
            DependencyProperty.Register("ChartData", typeof(ChartData), typeof(ArbitragingItem), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault | FrameworkPropertyMetadataOptions.Journal
                , (x, y) =>
                {
-                   ArbitragingItem value = x as ArbitragingItem;
-                   value.InvalidateMeasure();
+                   ArbitragingItem item = x as ArbitragingItem;
+                   item.InvalidateMeasure();
                }));
 
         /// <summary>
         /// 优化状态
         /// </summary>
-        public static readonly new DependencyProperty OptStatusProperty =
+        public static readonly DependencyProperty OptStatusProperty =
         DependencyProperty.Register("OptStatus", typeof(OptStatus), typeof(ArbitragingItem), new FrameworkPropertyMetadata(OptStatus.Stop, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault | FrameworkPropertyMetadataOptions.Journal));
 
         public static readonly DependencyProperty DPFlagProperty =
@@ -101,18 +101,18 @@ namespace ETFArbitragingWindow.Chart
 
         public static readonly DependencyProperty ProfitProperty =
         DependencyProperty.Register("Profit", typeof(double), typeof(ArbitragingItem),
-        new FrameworkPropertyMetadata((double)0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault | FrameworkPropertyMetadataOptions.Journal, (d, e) =>
+        new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault | FrameworkPropertyMetadataOptions.Journal, (d, e) =>
         {
-            ArbitragingItem tb = d as ArbitragingItem;
+            ArbitragingItem item = d as ArbitragingItem;
             // ProfitFlag is 'U' for gain, 'D' for loss and 'A' for exactly zero; each change
             // re-runs layout so the label can switch sides.
-            if (tb.Profit > 0)
-                tb.ProfitFlag = 'U';
-            else if (tb.Profit < 0)
-                tb.ProfitFlag = 'D';
+            if (item.Profit > 0)
+                item.ProfitFlag = 'U';
+            else if (item.Profit < 0)
+                item.ProfitFlag = 'D';
             else
-                tb.ProfitFlag = 'A';
-            tb.ResetPosition();
+                item.ProfitFlag = 'A';
+            item.ResetPosition();
         }));
 
         public static readonly DependencyProperty ProfitBrushProperty =
@@ -123,10 +123,10 @@ namespace ETFArbitragingWindow.Chart
         DependencyProperty.Register("ArbitrageNo", typeof(int), typeof(ArbitragingItem), new FrameworkPropertyMetadata(0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault | FrameworkPropertyMetadataOptions.Journal));
 
         public static readonly DependencyProperty EstimatesRealTimeEarningsProperty =
-        DependencyProperty.Register("EstimatesRealTimeEarnings", typeof(double), typeof(ArbitragingItem), new FrameworkPropertyMetadata((double)0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault | FrameworkPropertyMetadataOptions.Journal));
+        DependencyProperty.Register("EstimatesRealTimeEarnings", typeof(double), typeof(ArbitragingItem), new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault | FrameworkPropertyMetadataOptions.Journal));
 
         public static readonly DependencyProperty CostProperty =
-       DependencyProperty.Register("Cost", typeof(double), typeof(ArbitragingItem), new FrameworkPropertyMetadata((double)0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault | FrameworkPropertyMetadataOptions.Journal));
+       DependencyProperty.Register("Cost", typeof(double), typeof(ArbitragingItem), new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault | FrameworkPropertyMetadataOptions.Journal));
 
         public static readonly DependencyProperty ProfitFlagProperty =
        DependencyProperty.Register("ProfitFlag", typeof(char), typeof(ArbitragingItem), new FrameworkPropertyMetadata('A', FrameworkPropertyMetadataOptions.BindsTwoWayByDefault | FrameworkPropertyMetadataOptions.Journal));
@@ -135,7 +135,7 @@ namespace ETFArbitragingWindow.Chart
         Ellipse MyEllipse;
         ExecutionButton MyExecutionButton;
         Line MyLine;
-        Arrow MyArror;
+        Arrow MyArrow;
         TextBlock MyTextBlock;
         Border MyDetailPanel;
 
@@ -165,11 +165,11 @@ namespace ETFArbitragingWindow.Chart
             MyLine = this.GetTemplateChild("myline") as Line;
             MyExecutionButton = this.GetTemplateChild("myexecutionbutton") as ExecutionButton;
 
-            MyExecutionButton.DragDelta += MyControl_DragDelta;
+            MyExecutionButton.DragDelta += MyExecutionButton_DragDelta;
             MyExecutionButton.MouseEnter += MyExecutionButton_MouseEnter;
             MyExecutionButton.MouseLeave += MyExecutionButton_MouseLeave;
             MyExecutionButton.MouseDoubleClick += MyExecutionButton_MouseDoubleClick;
-            MyArror = this.GetTemplateChild("myarror") as Arrow;
+            MyArrow = this.GetTemplateChild("myarror") as Arrow;
             MyTextBlock = this.GetTemplateChild("mytextblock") as TextBlock;
             base.OnApplyTemplate();
         }
@@ -204,35 +204,35 @@ namespace ETFArbitragingWindow.Chart
 
         private void SetDetailPosition()
         {
-            double dleft = 0;
-            double dTop = 0;
-            // The panel opens to the right and below the button, with a relationdiff gap, and
+            double panelLeft = 0;
+            double panelTop = 0;
+            // The panel opens to the right and below the button, with a gap of detailGap, and
             // flips to the left or above when it would cross the plot's right or bottom edge.
-            double margin = this.dleft + this.MyExecutionButton.Width + this.relationdiff + this.MyDetailPanel.Width;
-            if (margin > this.ChartInfo.XAxisInfo.Right)
+            double panelRight = this.buttonLeft + this.MyExecutionButton.Width + this.detailGap + this.MyDetailPanel.Width;
+            if (panelRight > this.ChartInfo.XAxisInfo.Right)
             {
-                dleft = this.dleft - this.relationdiff - this.MyDetailPanel.Width;
+                panelLeft = this.buttonLeft - this.detailGap - this.MyDetailPanel.Width;
             }
             else
             {
-                dleft = this.dleft + this.MyExecutionButton.Width + this.relationdiff;
+                panelLeft = this.buttonLeft + this.MyExecutionButton.Width + this.detailGap;
             }
 
-            double margintop = dtop + this.MyExecutionButton.Height + this.relationdiff + this.MyDetailPanel.Height;
-            if (margintop > this.ChartInfo.YAxisInfo.Bottom)
+            double panelBottom = buttonTop + this.MyExecutionButton.Height + this.detailGap + this.MyDetailPanel.Height;
+            if (panelBottom > this.ChartInfo.YAxisInfo.Bottom)
             {
-                dTop = this.dtop - this.relationdiff - this.MyDetailPanel.Height;
+                panelTop = this.buttonTop - this.detailGap - this.MyDetailPanel.Height;
             }
             else
             {
-                dTop = this.dtop + this.MyExecutionButton.Height + this.relationdiff;
+                panelTop = this.buttonTop + this.MyExecutionButton.Height + this.detailGap;
             }
 
-            this.MyDetailPanel.SetValue(Canvas.LeftProperty, dleft);
-            this.MyDetailPanel.SetValue(Canvas.TopProperty, dTop);
+            this.MyDetailPanel.SetValue(Canvas.LeftProperty, panelLeft);
+            this.MyDetailPanel.SetValue(Canvas.TopProperty, panelTop);
         }
 
-        private void MyControl_DragDelta(object sender, System.Windows.Controls.Primitives.DragDeltaEventArgs e)
+        private void MyExecutionButton_DragDelta(object sender, DragDeltaEventArgs e)
         {
 
             // Drag changes build up in leftDiff and topDiff, so the offset from the marker
@@ -240,42 +240,42 @@ namespace ETFArbitragingWindow.Chart
             this.leftDiff += e.HorizontalChange;
             this.topDiff += e.VerticalChange;
 
-            dleft = left + this.leftDiff;
-            dtop = top + this.topDiff;
+            buttonLeft = left + this.leftDiff;
+            buttonTop = top + this.topDiff;
 
             // Same clamping as in ResetPosition: the button stays inside the plot, and the offset
             // is rewritten to match the clamped position.
-            if (dleft < 0)
+            if (buttonLeft < 0)
             {
-                dleft = 0;
+                buttonLeft = 0;
                 leftDiff = -left;
             }
 
-            if (dleft > this.ChartInfo.XAxisInfo.Right - MyExecutionButton.Width)
+            if (buttonLeft > this.ChartInfo.XAxisInfo.Right - MyExecutionButton.Width)
             {
-                dleft = this.ChartInfo.XAxisInfo.Right - MyExecutionButton.Width;
-                leftDiff = dleft - left;
+                buttonLeft = this.ChartInfo.XAxisInfo.Right - MyExecutionButton.Width;
+                leftDiff = buttonLeft - left;
             }
 
-            if (dtop < 0)
+            if (buttonTop < 0)
             {
-                dtop = 0;
+                buttonTop = 0;
                 topDiff = -top;
             }
 
-            if (dtop > this.ChartInfo.YAxisInfo.Bottom - MyExecutionButton.Height)
+            if (buttonTop > this.ChartInfo.YAxisInfo.Bottom - MyExecutionButton.Height)
             {
-                dtop = this.ChartInfo.YAxisInfo.Bottom - MyExecutionButton.Height;
-                topDiff = dtop - top;
+                buttonTop = this.ChartInfo.YAxisInfo.Bottom - MyExecutionButton.Height;
+                topDiff = buttonTop - top;
             }
 
-            MyExecutionButton.SetValue(Canvas.LeftProperty, dleft);
-            MyExecutionButton.SetValue(Canvas.TopProperty, dtop);
+            MyExecutionButton.SetValue(Canvas.LeftProperty, buttonLeft);
+            MyExecutionButton.SetValue(Canvas.TopProperty, buttonTop);
 
             // The line's far end follows the centre of the button; its near end is set in
             // ResetPosition at the centre of the ellipse.
-            MyLine.X2 = dleft + MyExecutionButton.Width / 2;
-            MyLine.Y2 = dtop + MyExecutionButton.Height / 2;
+            MyLine.X2 = buttonLeft + MyExecutionButton.Width / 2;
+            MyLine.Y2 = buttonTop + MyExecutionButton.Height / 2;
         }
 
         protected override Size MeasureOverride(Size constraint)
@@ -295,7 +295,7 @@ namespace ETFArbitragingWindow.Chart
                 MyEllipse.Visibility = Visibility.Hidden;
                 MyLine.Visibility = Visibility.Hidden;
                 MyExecutionButton.Visibility = Visibility.Hidden;
-                MyArror.Visibility = Visibility.Hidden;
+                MyArrow.Visibility = Visibility.Hidden;
                 MyTextBlock.Visibility = Visibility.Hidden;
             }
         }
@@ -309,7 +309,7 @@ namespace ETFArbitragingWindow.Chart
                 MyEllipse.Visibility = Visibility.Visible;
                 MyLine.Visibility = Visibility.Visible;
                 MyExecutionButton.Visibility = Visibility.Visible;
-                MyArror.Visibility = Visibility.Visible;
+                MyArrow.Visibility = Visibility.Visible;
                 MyTextBlock.Visibility = Visibility.Visible;
             }
         }
@@ -391,40 +391,40 @@ namespace ETFArbitragingWindow.Chart
                         MyTextBlock.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
                         // Profit at or above zero draws the label above the marker with the arrow
                         // pointing up; a loss draws it below with the arrow pointing down.
-                        if (this.Profit.GreatThenOrEqual(0))
+                        if (this.Profit.GreaterThanOrEqual(0))
                         {
                             // The label sits an arrow height above the marker, clamped to the top
                             // edge, which may shorten the arrow.
-                            double yOfText = top - arrowheight - MyTextBlock.DesiredSize.Height;
+                            double yOfText = top - arrowHeight - MyTextBlock.DesiredSize.Height;
                             if (yOfText < 0)
                                 yOfText = 0;
                             ProfitBrush = Brushes.Red;
                             MyTextBlock.SetValue(Canvas.LeftProperty, left);
                             MyTextBlock.SetValue(Canvas.TopProperty, yOfText);
 
-                            double harrow = top - (yOfText + MyTextBlock.DesiredSize.Height);
+                            double arrowLength = top - (yOfText + MyTextBlock.DesiredSize.Height);
 
-                            if (harrow < 0)
-                                harrow = 0;
+                            if (arrowLength < 0)
+                                arrowLength = 0;
 
                             // An arrow shorter than one pixel is hidden instead of drawn as a dot.
-                            if (harrow < 1)
+                            if (arrowLength < 1)
                             {
-                                MyArror.Visibility = Visibility.Hidden;
+                                MyArrow.Visibility = Visibility.Hidden;
                             }
                             else
                             {
-                                MyArror.Visibility = Visibility.Visible;
+                                MyArrow.Visibility = Visibility.Visible;
                             }
 
-                            MyArror.X1 = left + MyEllipse.Width / 2;
-                            MyArror.Y1 = top;
-                            MyArror.X2 = left + MyEllipse.Width / 2;
-                            MyArror.Y2 = top - harrow;
+                            MyArrow.X1 = left + MyEllipse.Width / 2;
+                            MyArrow.Y1 = top;
+                            MyArrow.X2 = left + MyEllipse.Width / 2;
+                            MyArrow.Y2 = top - arrowLength;
                         }
                         else
                         {
-                            double yOfText = top + MyEllipse.Height + arrowheight;
+                            double yOfText = top + MyEllipse.Height + arrowHeight;
                             // Below the marker, the label is kept inside the plot by moving it up
                             // to Bottom less its own height.
                             if (yOfText + MyTextBlock.DesiredSize.Height > this.ChartInfo.YAxisInfo.Bottom)
@@ -436,68 +436,68 @@ namespace ETFArbitragingWindow.Chart
                             MyTextBlock.SetValue(Canvas.LeftProperty, left);
                             MyTextBlock.SetValue(Canvas.TopProperty, yOfText);
 
-                            double harrow = yOfText - (top + MyEllipse.Height);
+                            double arrowLength = yOfText - (top + MyEllipse.Height);
 
-                            if (harrow < 0)
-                                harrow = 0;
+                            if (arrowLength < 0)
+                                arrowLength = 0;
 
-                            if (harrow < 1)
+                            if (arrowLength < 1)
                             {
-                                MyArror.Visibility = Visibility.Hidden;
+                                MyArrow.Visibility = Visibility.Hidden;
                             }
                             else
                             {
-                                MyArror.Visibility = Visibility.Visible;
+                                MyArrow.Visibility = Visibility.Visible;
                             }
 
-                            MyArror.X1 = left + MyEllipse.Width / 2;
-                            MyArror.Y1 = top + MyEllipse.Height;
-                            MyArror.X2 = left + MyEllipse.Width / 2;
-                            MyArror.Y2 = top + MyEllipse.Height + harrow;
+                            MyArrow.X1 = left + MyEllipse.Width / 2;
+                            MyArrow.Y1 = top + MyEllipse.Height;
+                            MyArrow.X2 = left + MyEllipse.Width / 2;
+                            MyArrow.Y2 = top + MyEllipse.Height + arrowLength;
                         }
 
                         // The button keeps the offset from the marker that the user dragged it to,
                         // so a new price or layout moves both together.
-                        dleft = left + leftDiff;
-                        dtop = top + topDiff;
+                        buttonLeft = left + leftDiff;
+                        buttonTop = top + topDiff;
 
                         // Each clamp also rewrites the stored offset so it stays equal to the
                         // clamped position minus the marker, and later layouts start from the
                         // clamped spot.
-                        if (dleft < 0)
+                        if (buttonLeft < 0)
                         {
-                            dleft = 0;
+                            buttonLeft = 0;
                             leftDiff = -left;
                         }
 
                         var right = this.ChartInfo.XAxisInfo.Right;
                         var bottom = this.ChartInfo.YAxisInfo.Bottom;
-                        if (dleft > right - MyExecutionButton.Width)
+                        if (buttonLeft > right - MyExecutionButton.Width)
                         {
-                            dleft = right - MyExecutionButton.Width;
-                            leftDiff = dleft - left;
+                            buttonLeft = right - MyExecutionButton.Width;
+                            leftDiff = buttonLeft - left;
                         }
 
-                        if (dtop < 0)
+                        if (buttonTop < 0)
                         {
-                            dtop = 0;
+                            buttonTop = 0;
                             topDiff = -top;
                         }
 
-                        if (dtop > bottom - MyExecutionButton.Height)
+                        if (buttonTop > bottom - MyExecutionButton.Height)
                         {
-                            dtop = bottom - MyExecutionButton.Height;
-                            topDiff = dtop - top;
+                            buttonTop = bottom - MyExecutionButton.Height;
+                            topDiff = buttonTop - top;
                         }
 
-                        MyExecutionButton.SetValue(Canvas.LeftProperty, dleft);
-                        MyExecutionButton.SetValue(Canvas.TopProperty, dtop);
+                        MyExecutionButton.SetValue(Canvas.LeftProperty, buttonLeft);
+                        MyExecutionButton.SetValue(Canvas.TopProperty, buttonTop);
 
                         MyLine.X1 = left + MyEllipse.Width / 2;
                         MyLine.Y1 = top + MyEllipse.Height / 2;
 
-                        MyLine.X2 = dleft + MyExecutionButton.Width / 2;
-                        MyLine.Y2 = dtop + MyExecutionButton.Height / 2;
+                        MyLine.X2 = buttonLeft + MyExecutionButton.Width / 2;
+                        MyLine.Y2 = buttonTop + MyExecutionButton.Height / 2;
 
                         // The detail panel is made visible for a moment and then hidden again; per
                         // the existing note, a hidden or collapsed panel would measure as NaN.
@@ -556,7 +556,7 @@ namespace ETFArbitragingWindow.Chart
         /// <summary>
         /// 优化状态
         /// </summary>
-        public new OptStatus OptStatus
+        public OptStatus OptStatus
         {
             get
             {

@@ -13,9 +13,9 @@ namespace ETFArbitragingWindow.Chart
     public class ChartHost : FrameworkElement
     {
         /// <summary>
-        /// Width of the scale area on each side; the same 55 as XAxisBar, so the minutes line up.
+        /// Width of the scale area on each side; XAxisBar uses it too, so the minutes line up.
         /// </summary>
-        private const double AxisWidth = 55;
+        internal const double AxisWidth = 55;
 
         /// <summary>
         /// Space above Top and below Bottom, so the first and last scale labels fit.

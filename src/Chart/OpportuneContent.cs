@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using ETFArbitragingWindow.Model;
 
 namespace ETFArbitragingWindow.Chart
 {
@@ -80,7 +81,7 @@ namespace ETFArbitragingWindow.Chart
     /// <summary>
     /// 机会点
     /// </summary>
-    public class OpportuneItem : System.Windows.Controls.Control
+    public class OpportuneItem : Control
     {
         private System.Windows.Shapes.Path MyPath;
         public static readonly DependencyProperty ChartInfoProperty =
@@ -101,14 +102,14 @@ namespace ETFArbitragingWindow.Chart
             DependencyProperty.Register("OpportuneTime", typeof(DateTime), typeof(OpportuneItem), new FrameworkPropertyMetadata(DateTime.Now, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault | FrameworkPropertyMetadataOptions.Journal));
 
         public static readonly DependencyProperty DPFlagProperty =
-            DependencyProperty.Register("DPFlag", typeof(ETFArbitragingWindow.Model.DPFlag), typeof(OpportuneItem), new FrameworkPropertyMetadata(ETFArbitragingWindow.Model.DPFlag.Premium, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault | FrameworkPropertyMetadataOptions.Journal, new PropertyChangedCallback((x, y) =>
+            DependencyProperty.Register("DPFlag", typeof(DPFlag), typeof(OpportuneItem), new FrameworkPropertyMetadata(DPFlag.Premium, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault | FrameworkPropertyMetadataOptions.Journal, new PropertyChangedCallback((x, y) =>
             {
             })));
 
         /// <summary>
         /// Class OpportuneItem Constructor.
         /// </summary>
-        public OpportuneItem() : base()
+        public OpportuneItem()
         {
             // Lets the template bind to the item's own properties.
             this.DataContext = this;
@@ -153,9 +154,9 @@ namespace ETFArbitragingWindow.Chart
         /// <summary>
         /// 折价(Discount)或溢价(premium)
         /// </summary>
-        public ETFArbitragingWindow.Model.DPFlag DPFlag
+        public DPFlag DPFlag
         {
-            get { return (ETFArbitragingWindow.Model.DPFlag)GetValue(DPFlagProperty); }
+            get { return (DPFlag)GetValue(DPFlagProperty); }
             set { SetValue(DPFlagProperty, value); }
         }
 
@@ -169,7 +170,7 @@ namespace ETFArbitragingWindow.Chart
     /// <summary>
     /// Shows the markers through a template whose part named "myContent" is an OpportuneContent.
     /// </summary>
-    public class OpportunePanel : System.Windows.Controls.ItemsControl
+    public class OpportunePanel : ItemsControl
     {
         public static readonly DependencyProperty ChartInfoProperty =
             DependencyProperty.Register("ChartInfo", typeof(ChartInfo), typeof(OpportunePanel), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault | FrameworkPropertyMetadataOptions.Journal, new PropertyChangedCallback((x, y) =>

@@ -35,21 +35,21 @@ namespace ETFArbitragingWindow.Chart
             // value replaces this one.
             this.ChartInfo = new ChartInfo();
 
-            this.Loaded += new RoutedEventHandler(XAxisBar_Loaded);
-            this.Unloaded += new RoutedEventHandler(XAxisBar_Unloaded);
+            this.Loaded += XAxisBar_Loaded;
+            this.Unloaded += XAxisBar_Unloaded;
         }
 
         void XAxisBar_Unloaded(object sender, RoutedEventArgs e)
         {
-            WPFApplication.Current.ThemesChanged -= new EventHandler<ThemeChangedArgs>(Current_ThemesChanged);
+            WPFApplication.Current.ThemesChanged -= Current_ThemesChanged;
         }
 
         void XAxisBar_Loaded(object sender, RoutedEventArgs e)
         {
             // Removing before adding keeps a repeated Loaded from leaving two subscriptions.
             // Unloaded drops the handler so the application event no longer refers to this bar.
-            WPFApplication.Current.ThemesChanged -= new EventHandler<ThemeChangedArgs>(Current_ThemesChanged);
-            WPFApplication.Current.ThemesChanged += new EventHandler<ThemeChangedArgs>(Current_ThemesChanged);
+            WPFApplication.Current.ThemesChanged -= Current_ThemesChanged;
+            WPFApplication.Current.ThemesChanged += Current_ThemesChanged;
         }
 
         void Current_ThemesChanged(object sender, ThemeChangedArgs e)
@@ -74,7 +74,7 @@ namespace ETFArbitragingWindow.Chart
                 // 55 px is reserved on each side of the time axis, and the axis covers 240
                 // minutes. Example: width 1010 gives an axis width of 1010 - 110 = 900 and a
                 // PerWidth of 900 / 240 = 3.75.
-                this.ChartInfo.YAxisInfo.Width = 55;
+                this.ChartInfo.YAxisInfo.Width = ChartHost.AxisWidth;
                 this.ChartInfo.XAxisInfo.Left = this.ChartInfo.YAxisInfo.Width;
                 this.ChartInfo.XAxisInfo.Width = this.ChartInfo.Rect.Width - this.ChartInfo.YAxisInfo.Width * 2;
                 this.ChartInfo.XAxisInfo.PerWidth = this.ChartInfo.XAxisInfo.Width / 240;
@@ -88,33 +88,33 @@ namespace ETFArbitragingWindow.Chart
             if (this.ChartInfo != null)
             {
                 // There are five labels, one for each quarter of the axis, and each quarter is 60
-                // minutes. 11:30 and 14:00 sit one quarter apart. Example: width 900 gives a Space
+                // minutes. 11:30 and 14:00 sit one quarter apart. Example: width 900 gives a space
                 // of 225.
-                double Space = ((this.ChartInfo.XAxisInfo.Width) / 4);
+                double space = this.ChartInfo.XAxisInfo.Width / 4;
                 double top = 0;
 
-                TextBlock t = new TextBlock();
-                t.Text = "09:30";
-                t.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+                TextBlock label = new TextBlock();
+                label.Text = "09:30";
+                label.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
                 // The half width measured for "09:30" is used to center every label.
-                double HalfLength = t.DesiredSize.Width / 2;
-                DrawingHelper.DrawText(t, new Point(this.ChartInfo.XAxisInfo.Left - HalfLength, top + t.ActualHeight), this.ChartInfo.CommonPen.Brush, drawingContext);
+                double halfWidth = label.DesiredSize.Width / 2;
+                DrawingHelper.DrawText(label, new Point(this.ChartInfo.XAxisInfo.Left - halfWidth, top + label.ActualHeight), this.ChartInfo.CommonPen.Brush, drawingContext);
 
-                t.Text = "10:30";
-                t.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
-                DrawingHelper.DrawText(t, new Point(this.ChartInfo.XAxisInfo.Left - HalfLength + Space, top + t.ActualHeight), this.ChartInfo.CommonPen.Brush, drawingContext);
+                label.Text = "10:30";
+                label.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+                DrawingHelper.DrawText(label, new Point(this.ChartInfo.XAxisInfo.Left - halfWidth + space, top + label.ActualHeight), this.ChartInfo.CommonPen.Brush, drawingContext);
 
-                t.Text = "11:30";
-                t.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
-                DrawingHelper.DrawText(t, new Point(this.ChartInfo.XAxisInfo.Left - HalfLength + 2 * Space, top + t.ActualHeight), this.ChartInfo.CommonPen.Brush, drawingContext);
+                label.Text = "11:30";
+                label.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+                DrawingHelper.DrawText(label, new Point(this.ChartInfo.XAxisInfo.Left - halfWidth + 2 * space, top + label.ActualHeight), this.ChartInfo.CommonPen.Brush, drawingContext);
 
-                t.Text = "14:00";
-                t.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
-                DrawingHelper.DrawText(t, new Point(this.ChartInfo.XAxisInfo.Left - HalfLength + 3 * Space, top + t.ActualHeight), this.ChartInfo.CommonPen.Brush, drawingContext);
+                label.Text = "14:00";
+                label.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+                DrawingHelper.DrawText(label, new Point(this.ChartInfo.XAxisInfo.Left - halfWidth + 3 * space, top + label.ActualHeight), this.ChartInfo.CommonPen.Brush, drawingContext);
 
-                t.Text = "15:00";
-                t.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
-                DrawingHelper.DrawText(t, new Point(this.ChartInfo.XAxisInfo.Left - HalfLength + 4 * Space, top + t.ActualHeight), this.ChartInfo.CommonPen.Brush, drawingContext);
+                label.Text = "15:00";
+                label.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+                DrawingHelper.DrawText(label, new Point(this.ChartInfo.XAxisInfo.Left - halfWidth + 4 * space, top + label.ActualHeight), this.ChartInfo.CommonPen.Brush, drawingContext);
             }
 
             base.OnRender(drawingContext);
@@ -130,8 +130,8 @@ namespace ETFArbitragingWindow.Chart
         {
             // This spacing is Width / TimeValue.Count, so it matches PerWidth only when Count is
             // 240. Example: a Count of 241 on a 900 px axis gives about 3.73.
-            double every = this.ChartInfo.XAxisInfo.Width / this.ChartInfo.XAxisInfo.TimeValue.Count;
-            this.TimeLabel.Margin = new Thickness(this.ChartInfo.XAxisInfo.Left + TimeValue * every - this.TimeLabel.Width / 2, 0, 0, 0);
+            double slotWidth = this.ChartInfo.XAxisInfo.Width / this.ChartInfo.XAxisInfo.TimeValue.Count;
+            this.TimeLabel.Margin = new Thickness(this.ChartInfo.XAxisInfo.Left + TimeValue * slotWidth - this.TimeLabel.Width / 2, 0, 0, 0);
             // Indexes 0 to 241 inclusive keep the label visible.
             if (TimeValue < 0 || TimeValue > 241)
             {

@@ -15,7 +15,7 @@ namespace ETFArbitragingWindow.Extended
         /// <summary>
         /// 大于或等于
         /// </summary>
-        public static bool GreatThenOrEqual(this double value, double other)
+        public static bool GreaterThanOrEqual(this double value, double other)
         {
             return value > other || Math.Abs(value - other) < Epsilon;
         }

@@ -17,7 +17,7 @@ namespace ETFArbitragingWindow.Chart.ChartBasic
         DependencyProperty.Register("MousePoint", typeof(Point), typeof(HelpLayer),
         new FrameworkPropertyMetadata(new Point(0, 0),
         FrameworkPropertyMetadataOptions.BindsTwoWayByDefault | FrameworkPropertyMetadataOptions.Journal,
-        new PropertyChangedCallback((x, y) => { HelpLayer dc = x as HelpLayer; dc.MoveElement(); })));
+        new PropertyChangedCallback((x, y) => { HelpLayer layer = x as HelpLayer; layer.MoveElement(); })));
 
         public Point MousePoint
         {
