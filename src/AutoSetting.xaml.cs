@@ -11,11 +11,9 @@ namespace ETFArbitragingWindow
     public class AutoSetting : WindowBase 
     {
         /// <summary>
-        /// Registered under the name "PriceStrategyInfo", so XAML bindings and styles use that
-        /// name, not the field name. Two-way by default, so a bound source picks up edits made in
-        /// the dialog.
+        /// Two-way by default, so a bound source picks up edits made in the dialog.
         /// </summary>
-        public static readonly DependencyProperty SellPriceStrategyInfoProperty =
+        public static readonly DependencyProperty PriceStrategyInfoProperty =
             DependencyProperty.Register("PriceStrategyInfo", typeof(string), typeof(AutoSetting),
                 new FrameworkPropertyMetadata(null,
                     FrameworkPropertyMetadataOptions.BindsTwoWayByDefault | FrameworkPropertyMetadataOptions.Journal,
@@ -25,7 +23,7 @@ namespace ETFArbitragingWindow
         /// Registered as "WithdrawInterval" with a default of 0. Callers reading the value after
         /// the dialog closes get 0 unless a binding or the template set it.
         /// </summary>
-        public static readonly DependencyProperty SellWithdrawIntervalProperty =
+        public static readonly DependencyProperty WithdrawIntervalProperty =
             DependencyProperty.Register("WithdrawInterval", typeof(int), typeof(AutoSetting),
                 new FrameworkPropertyMetadata(0,
                     FrameworkPropertyMetadataOptions.BindsTwoWayByDefault | FrameworkPropertyMetadataOptions.Journal,
@@ -35,14 +33,14 @@ namespace ETFArbitragingWindow
 
         public string PriceStrategyInfo
         {
-            get { return (string)GetValue(SellPriceStrategyInfoProperty); }
-            set { SetValue(SellPriceStrategyInfoProperty, value); }
+            get { return (string)GetValue(PriceStrategyInfoProperty); }
+            set { SetValue(PriceStrategyInfoProperty, value); }
         }
 
         public int WithdrawInterval
         {
-            get { return (int)GetValue(SellWithdrawIntervalProperty); }
-            set { SetValue(SellWithdrawIntervalProperty, value); }
+            get { return (int)GetValue(WithdrawIntervalProperty); }
+            set { SetValue(WithdrawIntervalProperty, value); }
         }
 
         public AutoSetting()

@@ -26,7 +26,7 @@ namespace ETFArbitragingWindow
             private get; set;
         }
 
-        #region DependecyProperty
+        #region DependencyProperty
 
         /// <summary>
         /// 总价
@@ -232,27 +232,27 @@ namespace ETFArbitragingWindow
         {
             if (Input != null && Input.OrderList != null)
             {
-                foreach (OrderItem io in Input.OrderList)
+                foreach (OrderItem orderItem in Input.OrderList)
                 {
-                    if (io == null)
+                    if (orderItem == null)
                     {
                         continue;
                     }
 
                     StockOrderInfo info = new StockOrderInfo();
-                    info.MktOrderFlag = io.MktOrderFlag;
-                    info.OrderPrice = io.OrderPrice;
+                    info.MktOrderFlag = orderItem.MktOrderFlag;
+                    info.OrderPrice = orderItem.OrderPrice;
                     // Converts the internal account id into the display account id.
-                    info.AcctID = BusinessCenter.TradeCenter.GetAcctID(io.InternalAcctId);
-                    info.BSType = io.BSType;
-                    info.OrdQty = io.OrderQty;
+                    info.AcctID = BusinessCenter.TradeCenter.GetAcctID(orderItem.InternalAcctId);
+                    info.BSType = orderItem.BSType;
+                    info.OrdQty = orderItem.OrderQty;
                     // The symbol lookup key is exchange id followed by stock id, joined as
                     // strings.
-                    info.Symbol = BusinessCenter.QuotationCenter.GetSymbol((io.ExchID + io.StkID));
+                    info.Symbol = BusinessCenter.QuotationCenter.GetSymbol(orderItem.ExchID + orderItem.StkID);
 
                     // Accumulates price times quantity through ExDouble, not through plain double
                     // arithmetic. For example, 10.5 × 200 + 3.2 × 100 gives 2420.
-                    TotalAmount = (double)((ExDouble)TotalAmount + io.OrderPrice * (ExDouble)info.OrdQty);
+                    TotalAmount = (double)((ExDouble)TotalAmount + orderItem.OrderPrice * (ExDouble)info.OrdQty);
 
                     OrderList.Add(info);
                 }
@@ -301,7 +301,7 @@ namespace ETFArbitragingWindow
         {
             get
             {
-                string strId = "DefaultOKButtonCommand";
+                string key = "DefaultOKButtonCommand";
                 return new ControlCommand(cc =>
                 {
                     // With no host Window the click does nothing, and IsSuccess stays false.
@@ -310,7 +310,7 @@ namespace ETFArbitragingWindow
                         IsSuccess = true;
                         Window.Close();
                     }
-                }, null, false, strId);
+                }, null, false, key);
             }
         }
 
@@ -339,14 +339,14 @@ namespace ETFArbitragingWindow
         {
             get
             {
-                string strId = "DefaultCancelButtonCommand";
+                string key = "DefaultCancelButtonCommand";
                 return new ControlCommand(cc =>
                 {
                     if (Window != null)
                     {
                         Window.Close();
                     }
-                }, null, false, strId);
+                }, null, false, key);
             }
         }
         #endregion

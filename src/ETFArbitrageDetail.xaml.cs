@@ -26,7 +26,7 @@ namespace ETFArbitragingWindow
         /// True until the first SetArbitrage call, so the first case shown always sets the template
         /// even if the premium/discount flag matches.
         /// </summary>
-        private bool _fristShow = true;
+        private bool _firstShow = true;
 
         private ObservableCollection<GlobalConst> _stkPriceStrategys;
         private ObservableCollection<string> _fundPriceStrategyStrings;
@@ -428,7 +428,7 @@ namespace ETFArbitragingWindow
                                                   // passes false but edits the same basket fields.
                                                   autoSetting.ChangeTemplateKey(true);
                                                   bool? dialogResult = autoSetting.ShowDialog(Window);
-                                                  if (dialogResult == true && dialogResult.HasValue)
+                                                  if (dialogResult == true)
                                                   {
                                                       Arbitrage.Basket.BasketAutoFillPriceStrategy =
                                                           autoSetting.PriceStrategyInfo;
@@ -454,7 +454,7 @@ namespace ETFArbitragingWindow
                                                                         };
                                                   autoSetting.ChangeTemplateKey(false);
                                                   bool? dialogResult = autoSetting.ShowDialog(Window);
-                                                  if (dialogResult == true && dialogResult.HasValue)
+                                                  if (dialogResult == true)
                                                   {
                                                       Arbitrage.Basket.BasketAutoFillPriceStrategy =
                                                           autoSetting.PriceStrategyInfo;
@@ -484,7 +484,7 @@ namespace ETFArbitragingWindow
                                                                         };
                                                   autoSetting.ChangeTemplateKey(true);
                                                   bool? dialogResult = autoSetting.ShowDialog(Window);
-                                                  if (dialogResult == true && dialogResult.HasValue)
+                                                  if (dialogResult == true)
                                                   {
                                                       Arbitrage.FundOperater.FundAutoFillPriceStrategy =
                                                           autoSetting.PriceStrategyInfo;
@@ -511,7 +511,7 @@ namespace ETFArbitragingWindow
                                                                         };
                                                   autoSetting.ChangeTemplateKey(false);
                                                   bool? dialogResult = autoSetting.ShowDialog(Window);
-                                                  if (dialogResult == true && dialogResult.HasValue)
+                                                  if (dialogResult == true)
                                                   {
                                                       Arbitrage.FundOperater.FundAutoFillPriceStrategy =
                                                           autoSetting.PriceStrategyInfo;
@@ -553,9 +553,9 @@ namespace ETFArbitragingWindow
             bool isNewDiff =
                 Arbitrage == null ||
                 Arbitrage.DPFlag != arbitrage.DPFlag ||
-                _fristShow;
+                _firstShow;
             // Must be computed from the previous Arbitrage before it is replaced below.
-            this._fristShow = false;
+            this._firstShow = false;
             Arbitrage = arbitrage;
 
             // Arbitrage has to be assigned first because both setters write into

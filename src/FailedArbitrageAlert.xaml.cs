@@ -30,7 +30,7 @@ namespace ETFArbitragingWindow {
                 return this._failedArbitrages;
             }
             set {
-                if ((this._failedArbitrages == value)) {
+                if (this._failedArbitrages == value) {
                     return;
                 }
                 this._failedArbitrages = value;
@@ -43,7 +43,7 @@ namespace ETFArbitragingWindow {
                 return this._sure;
             }
             set {
-                if ((this._sure == value)) {
+                if (this._sure == value) {
                     return;
                 }
                 this._sure = value;

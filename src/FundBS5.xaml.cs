@@ -282,9 +282,9 @@ namespace ETFArbitragingWindow
       base.OnFirstActived();
 
       // 关心标识代码变化
-      SymbolIdChanged += VerticalStockBS5_SymbolIdChanged;
+      SymbolIdChanged += FundBS5_SymbolIdChanged;
       // Called directly once so the symbol already bound at activation is subscribed and drawn.
-      VerticalStockBS5_SymbolIdChanged();
+      FundBS5_SymbolIdChanged();
       // MyConfig is null when the constructor returned early, and the flags then keep their blank
       // default.
       if (MyConfig != null)
@@ -310,9 +310,9 @@ namespace ETFArbitragingWindow
       {
         
         //判断当前的合约
-        Cubic.Quotation.SymbolBase s1 = Cubic.Business.BusinessCenter.QuotationCenter.GetSymbol(value.ToString());
+        Cubic.Quotation.SymbolBase symbol = Cubic.Business.BusinessCenter.QuotationCenter.GetSymbol(value.ToString());
         //选择期货产品时不能切换
-        if (s1 != null && s1.SymbolType != 0)
+        if (symbol != null && symbol.SymbolType != 0)
           return;
       }
       base.OnTrigger(source, name, value);
@@ -355,7 +355,7 @@ namespace ETFArbitragingWindow
     /// <summary>
     /// 代码标识属性设置和获取变化事件响应函数
     /// </summary>
-    void VerticalStockBS5_SymbolIdChanged()
+    void FundBS5_SymbolIdChanged()
     {
       Cubic.Quotation.SymbolBase symbol = Cubic.Business.BusinessCenter.QuotationCenter.GetSymbol(SymbolId);
       // An unknown code or the symbol already shown leaves the subscription untouched, so repeated
@@ -603,24 +603,24 @@ namespace ETFArbitragingWindow
     /// <summary>
     /// 买入委托
     /// </summary>
-    public ICommand BuyOrder { get { return new DelegateCommand<double>((double cc) => { if (Symbol != null) { OrderWindow.Show(Symbol.ServerCode, cc, true, BSArea.Buy, this); } }); } }
+    public ICommand BuyOrder { get { return new DelegateCommand<double>((double price) => { if (Symbol != null) { OrderWindow.Show(Symbol.ServerCode, price, true, BSArea.Buy, this); } }); } }
 
     /// <summary>
     /// 卖出委托
     /// </summary>
-    public ICommand SellOrder { get { return new DelegateCommand<double>((double cc) => { if (Symbol != null) { OrderWindow.Show(Symbol.ServerCode, cc, true, BSArea.Sell, this); } }); } }
+    public ICommand SellOrder { get { return new DelegateCommand<double>((double price) => { if (Symbol != null) { OrderWindow.Show(Symbol.ServerCode, price, true, BSArea.Sell, this); } }); } }
 
     /// <summary>
     /// 切换基金价格的计算策略
     /// </summary>
     public ICommand ChangeFundPriceStrategyCommand { get
-    { return new DelegateCommand<string>(((string x) =>
+    { return new DelegateCommand<string>((string strategyId) =>
       {
         // Strategy switching is delegated to the main window; without one the command does
         // nothing.
         if (GlobalInfo.MainWindowInstance != null)
-          GlobalInfo.MainWindowInstance.ChangeFundPriceStrategy(x);
-      })); } }
+          GlobalInfo.MainWindowInstance.ChangeFundPriceStrategy(strategyId);
+      }); } }
     
     /// <summary>
     /// Passes the chosen price to the main window's fund price; it does nothing without a main
@@ -628,17 +628,17 @@ namespace ETFArbitragingWindow
     /// </summary>
     public ICommand ChangePriceCommond
     {
-      get { return new DelegateCommand<double>(((double x) =>
+      get { return new DelegateCommand<double>((double price) =>
         {
           if (GlobalInfo.MainWindowInstance != null)
-            GlobalInfo.MainWindowInstance.ChangeFundPrice(x);
-        })); }
+            GlobalInfo.MainWindowInstance.ChangeFundPrice(price);
+        }); }
     }
 
     /// <summary>
     /// 对手价委托
     /// </summary>
-    public ICommand KnockOrder { get { return new DelegateCommand<double>((double cc) => { if (Symbol != null) { OrderWindow.Show(Symbol.ServerCode, cc, true, BSArea.Arbitrage, this); } }); } }
+    public ICommand KnockOrder { get { return new DelegateCommand<double>((double price) => { if (Symbol != null) { OrderWindow.Show(Symbol.ServerCode, price, true, BSArea.Arbitrage, this); } }); } }
     #endregion
   }
 }

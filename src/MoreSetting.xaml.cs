@@ -319,7 +319,7 @@ namespace ETFArbitragingWindow
         {
             get
             {
-                const string message = "DefaultOKButtonCommand";
+                const string key = "DefaultOKButtonCommand";
                 return new ControlCommand(
                     cc =>
                     {
@@ -328,7 +328,7 @@ namespace ETFArbitragingWindow
                         DialogResult = true;
                         Window.Close();
                     }
-                    , null, false, message);
+                    , null, false, key);
             }
         }
 
@@ -348,7 +348,7 @@ namespace ETFArbitragingWindow
         {
             get
             {
-                const string message = "CancelButton";
+                const string key = "CancelButton";
                 return new ControlCommand(
                     cc =>
                     {
@@ -358,7 +358,7 @@ namespace ETFArbitragingWindow
                         DialogResult = false;
                         Window.Close();
                     }
-                    , null, false, message);
+                    , null, false, key);
             }
         }
         #endregion
