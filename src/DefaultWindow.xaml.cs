@@ -444,14 +444,14 @@ namespace ETFArbitragingWindow
             foreach (var account in Cubic.Account.AccountCenter.Instance.AccountInfos.Where(x => x.IsLoginCheck))
             {
                 // 账户费率，供 GetCustTradingFee 查询
-                var feeAns = Cubic.GlobalInfo.RequestCenter.ReqCenter.Request(new QRYCustTradingFeeREQ { InternalAcctId = account.InternalAcctId }, (Cubic.Connection.Timeout)15000) as QRYCustTradingFeeANS;
+                var feeAns = Cubic.GlobalInfo.RequestCenter.ReqCenter.Request(new QRYCustTradingFeeREQ { InternalAcctId = account.InternalAcctId }, 15000) as QRYCustTradingFeeANS;
                 AllFees[account.InternalAcctId] = feeAns == null || feeAns.CustTradingFeeGroup == null
                     ? new List<TradingFee>()
                     : feeAns.CustTradingFeeGroup.Select(x => new TradingFee { BsType = x.BsType, CommisionRate = x.CommisionRate, ExchID = x.ExchID, FeeType = x.FeeType, StkType = x.StkType, TradeType = x.TradeType, ValueType = x.ValueType }).ToList();
 
                 var qryReq = new QRYETFArbInfoREQ { InternalAcctId = account.InternalAcctId };
                 QRYETFArbInfoANS qryAns =
-                    Cubic.GlobalInfo.RequestCenter.ReqCenter.Request(qryReq, (Cubic.Connection.Timeout)15000) as
+                    Cubic.GlobalInfo.RequestCenter.ReqCenter.Request(qryReq, 15000) as
                     QRYETFArbInfoANS;
                 // With no answer, or if either response group is null, the account gets no entry at
                 // all. SetNeedSettleArbitrages creates an empty one later when needed.
@@ -474,7 +474,7 @@ namespace ETFArbitragingWindow
 
                         // The key is exchange ID plus fund code, the same form as ServerCode.
                         // SymbolID lookups in _arbitrageDic and _priceInfos depend on this format.
-                        var fundCodeInfo = item.ExchID + (string)item.FundCode;
+                        var fundCodeInfo = item.ExchID + item.FundCode;
                         if (!_arbitrageDic[account].ContainsKey(fundCodeInfo))
                         {
                             _arbitrageDic[account][fundCodeInfo] = new ObservableCollection<Arbitrage>();
@@ -496,13 +496,13 @@ namespace ETFArbitragingWindow
                         {
                             _failedArbitrages.Add(new FailedArbitrageInfo
                                                       {
-                                                          AcctID = (string)item.AcctID,
-                                                          ArbitrageNo = (int)item.ArbitrageNo,
+                                                          AcctID = item.AcctID,
+                                                          ArbitrageNo = item.ArbitrageNo,
                                                           OrderTime = DateTimeHelper.ToDateTime(item.OrderTime),
-                                                          FundCode = (string)item.FundCode,
-                                                          ArbitrageType = (int)item.ArbitrageType == 0 ? "溢价" : "折价",
-                                                          OptStatus = (OptStatus)(int)item.OptStatus,
-                                                          DPFlag = (DPFlag)(int)item.ArbitrageType
+                                                          FundCode = item.FundCode,
+                                                          ArbitrageType = item.ArbitrageType == 0 ? "溢价" : "折价",
+                                                          OptStatus = (OptStatus)item.OptStatus,
+                                                          DPFlag = (DPFlag)item.ArbitrageType
                                                       });
                             GlobalInfo.PlatformProxy.LogErrMsg("未找到对应汇报信息，恢复套利失败。套利号：{0}，失败原因：{1}", item.ArbitrageNo, ex.ToString());
                         }
@@ -821,8 +821,8 @@ namespace ETFArbitragingWindow
 
         private void arbitragingItem_Click(object sender, RoutedEventArgs e)
         {
-            var arbitrageNo = sender as ArbitragingItem;
-            var arbitrage = arbitrageNo.Arbitrage;
+            var arbitragingItem = sender as ArbitragingItem;
+            var arbitrage = arbitragingItem.Arbitrage;
             // Arbitrages before creation is complete open the purchase/redemption or sell action.
             // From creation complete onward, a click only shows the detail.
             if (arbitrage.OptStatus < OptStatus.CreationComplete)
@@ -1033,7 +1033,7 @@ namespace ETFArbitragingWindow
 
             var dialogResult = win.ShowDialog(this);
             // Closing the dialog without confirming leaves the settings unchanged.
-            if (dialogResult == null || (dialogResult != null && dialogResult.Value == false))
+            if (dialogResult != true)
             {
                 return;
             }
@@ -1165,9 +1165,9 @@ namespace ETFArbitragingWindow
                     // The opportunity table is fully replaced with this window's current points.
                     // Premium is stored as 0 and any other flag as 1.
                     OPPORTUNE.Records.Delete();
-                    foreach (OpportuneItem next in OpportunePoints)
+                    foreach (OpportuneItem opportuneItem in OpportunePoints)
                     {
-                        OPPORTUNE.Records.Insert(() => new OPPORTUNE() { OpportuneTime = next.OpportuneTime, DPFlag = ((int)next.DPFlag == 0) ? 0 : 1 });
+                        OPPORTUNE.Records.Insert(() => new OPPORTUNE() { OpportuneTime = opportuneItem.OpportuneTime, DPFlag = opportuneItem.DPFlag == DPFlag.Premium ? 0 : 1 });
                     }
                 }
             }
@@ -1362,7 +1362,7 @@ namespace ETFArbitragingWindow
         private List<SymbolBase> _symbols = new List<SymbolBase>();
         private ChartHost MainChartHost;
         private ChartHost SecondaryChartHost;
-        private string forstr;
+        private string priceFormat;
         private LineData FundData;
         private LineData IOPVData;
         private LineData PremiumData;
@@ -1457,7 +1457,7 @@ namespace ETFArbitragingWindow
             CommonDispatcher.Dispatcher.BeginInvoke(new Action(() =>
             {
                 //休市要清除数据
-                if (FundChartProxy.Symbol == null || (FundChartProxy.Symbol.Market == e.Market && e.Market.Status == (MarketStatus)1))
+                if (FundChartProxy.Symbol == null || (FundChartProxy.Symbol.Market == e.Market && e.Market.Status == MarketStatus.Closed))
                 {
                     ClearChartData();
                 }
@@ -1510,7 +1510,7 @@ namespace ETFArbitragingWindow
                 FundName = fundSymbol.Name + ":";
                 // The fund's decimal count sets the display format. For example, 3 gives "F3", so
                 // 1.2345 shows as "1.235".
-                forstr = "F" + fundSymbol.Decimal;
+                priceFormat = "F" + fundSymbol.Decimal;
             }
             // IOPV, premium and discount series are separate quote symbols formed from the ETF
             // code with the suffix "I", "A" or "R".
@@ -1520,15 +1520,15 @@ namespace ETFArbitragingWindow
                 IOPVChartProxy.SetSymbol(iopv);
             }
 
-            var tbjdiff = QuotationCenter.QuotCenter.GetSymbol(_etfSymbol.ServerCode + "A");
-            if (tbjdiff != null)
+            var premiumSymbol = QuotationCenter.QuotCenter.GetSymbol(_etfSymbol.ServerCode + "A");
+            if (premiumSymbol != null)
             {
-                PremiumChartProxy.SetSymbol(tbjdiff);
+                PremiumChartProxy.SetSymbol(premiumSymbol);
             }
-            var tsjdiff = QuotationCenter.QuotCenter.GetSymbol(_etfSymbol.ServerCode + "R");
-            if (tsjdiff != null)
+            var discountSymbol = QuotationCenter.QuotCenter.GetSymbol(_etfSymbol.ServerCode + "R");
+            if (discountSymbol != null)
             {
-                DiscountChartProxy.SetSymbol(tsjdiff);
+                DiscountChartProxy.SetSymbol(discountSymbol);
             }
         }
 
@@ -1792,7 +1792,7 @@ namespace ETFArbitragingWindow
                     RefreshView();
                     if (FundData.Datas.Count > 0)
                     {
-                        FundCurrentText = FundData.Datas[FundData.Datas.Count - 1].ToString(forstr);
+                        FundCurrentText = FundData.Datas[FundData.Datas.Count - 1].ToString(priceFormat);
                     }
                 }
             }));
@@ -1835,23 +1835,23 @@ namespace ETFArbitragingWindow
         {
             if (NeedSettleArbitrages != null)
             {
-                foreach (Arbitrage p in NeedSettleArbitrages)
+                foreach (Arbitrage arbitrage in NeedSettleArbitrages)
                 {
                     // Adds a chart marker only for arbitrage numbers that are not plotted yet, so
                     // repeated refreshes do not stack duplicate markers. An existing
                     // ArbitragingItem on the arbitrage is reused.
-                    if (!ArbitragingPoints.Select(x => x.ArbitrageNo).Contains(p.ArbitrageNo))
+                    if (!ArbitragingPoints.Select(x => x.ArbitrageNo).Contains(arbitrage.ArbitrageNo))
                     {
-                        var arbitragingItem = (p.ArbitragingItem != null) ? p.ArbitragingItem : new ArbitragingItem();
-                        arbitragingItem.TradeTime = p.OrderTime;
-                        arbitragingItem.DPFlag = p.DPFlag;
-                        arbitragingItem.ArbitrageNo = p.ArbitrageNo;
-                        arbitragingItem.OptStatus = p.OptStatus;
+                        var arbitragingItem = (arbitrage.ArbitragingItem != null) ? arbitrage.ArbitragingItem : new ArbitragingItem();
+                        arbitragingItem.TradeTime = arbitrage.OrderTime;
+                        arbitragingItem.DPFlag = arbitrage.DPFlag;
+                        arbitragingItem.ArbitrageNo = arbitrage.ArbitrageNo;
+                        arbitragingItem.OptStatus = arbitrage.OptStatus;
                         arbitragingItem.Price = 0;
-                        arbitragingItem.Profit = p.RealTimeEarningsPrice; //预计收益
-                        arbitragingItem.EstimatesRealTimeEarnings = p.EstimatesRealTimeEarnings;// 預估收益
-                        arbitragingItem.Cost = p.Cost;
-                        arbitragingItem.Arbitrage = p;
+                        arbitragingItem.Profit = arbitrage.RealTimeEarningsPrice; //预计收益
+                        arbitragingItem.EstimatesRealTimeEarnings = arbitrage.EstimatesRealTimeEarnings;// 預估收益
+                        arbitragingItem.Cost = arbitrage.Cost;
+                        arbitragingItem.Arbitrage = arbitrage;
                         arbitragingItem.Click += this.arbitragingItem_Click;
                         ArbitragingPoints.Add(arbitragingItem);
                     }
@@ -1885,10 +1885,10 @@ namespace ETFArbitragingWindow
                         }
                         else
                         {
-                            var closePrice = chartProxy.DataSource.LastOrDefault();
-                            if (closePrice != null)
+                            var lastItem = chartProxy.DataSource.LastOrDefault();
+                            if (lastItem != null)
                             {
-                                price = closePrice.ClosePrice;
+                                price = lastItem.ClosePrice;
                             }
                         }
                     }
@@ -1993,17 +1993,17 @@ namespace ETFArbitragingWindow
                     {
                         return;
                     }
-                    DateTime Now = PremiumChartProxy.Symbol.Market.Now;
+                    DateTime now = PremiumChartProxy.Symbol.Market.Now;
                     // Truncates the market clock to the whole minute so each minute gets one
                     // dictionary key. For example, 10:31:47 becomes 10:31:00, and every tick
                     // within that minute overwrites the same entry.
-                    Now = new DateTime(Now.Year, Now.Month, Now.Day, Now.Hour, Now.Minute, 0);
+                    now = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, 0);
                     // NowTime only moves forward. A market clock that reads earlier than the last
                     // minute seen is ignored, so a minute that has already been written is never
                     // rewritten by a late tick.
-                    if (Now > NowTime)
+                    if (now > NowTime)
                     {
-                        NowTime = Now;
+                        NowTime = now;
                     }
                     // Returns before the first trading minute and inside the gap between the end
                     // of the first session and the start of the second. The && binds tighter than
@@ -2174,7 +2174,7 @@ namespace ETFArbitragingWindow
 
             // Prices one full creation unit of the fund using the same "AT" strategy on the sell
             // side, then divides it back to a per-share figure.
-            fundValue = OrderPrice.GetStrategyPrice(_fundSymbol, "AT", 'S', (long)_etfSymbol.CreationRedemptionUnit, 0).Item2.Value / _etfSymbol.CreationRedemptionUnit;
+            fundValue = OrderPrice.GetStrategyPrice(_fundSymbol, "AT", 'S', _etfSymbol.CreationRedemptionUnit, 0).Item2.Value / _etfSymbol.CreationRedemptionUnit;
 
             return fundValue - stkValue;
         }
@@ -2204,7 +2204,7 @@ namespace ETFArbitragingWindow
             stkValue += _etfSymbol.EstimateSettlementCashAmt;
             stkValue /= _etfSymbol.CreationRedemptionUnit;
 
-            double fundValue = OrderPrice.GetStrategyPrice(_fundSymbol, "AT", 'B', (long)_etfSymbol.CreationRedemptionUnit, 0).Item2.Value / _etfSymbol.CreationRedemptionUnit;
+            double fundValue = OrderPrice.GetStrategyPrice(_fundSymbol, "AT", 'B', _etfSymbol.CreationRedemptionUnit, 0).Item2.Value / _etfSymbol.CreationRedemptionUnit;
             return stkValue - fundValue;
         }
         /// <summary>
@@ -2240,7 +2240,7 @@ namespace ETFArbitragingWindow
             CurrentTime = MainChartHost.ChartInfo.XAxisInfo.TimeValue[timeValue].ToShortTimeString();
             if (timeValue < FundData.Datas.Count)
             {
-                FundText = FundData.Datas[timeValue].ToString(forstr);
+                FundText = FundData.Datas[timeValue].ToString(priceFormat);
             }
 
             if (timeValue < IOPVData.Datas.Count)
