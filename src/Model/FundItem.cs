@@ -109,7 +109,6 @@ namespace ETFArbitragingWindow.Model
                 Item.FillOrder(OrderPriceType.LimitPrice, GetAutoFillPrice(), ' ');
                 LastFillTime = DateTimeHelper.Now;
             }
-            OnPropertyChanged("Item");
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

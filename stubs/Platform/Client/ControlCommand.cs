@@ -4,6 +4,7 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
+using CRootGUI.Common.Commands;
 
 namespace Cubic.Wizard
 {
@@ -13,7 +14,7 @@ namespace Cubic.Wizard
     }
 
     /// <summary>执行与判断都以命令本身为参数的命令</summary>
-    public class ControlCommand : IControlCommand
+    public class ControlCommand : DelegateCommandBase, IControlCommand
     {
         private readonly Action<ControlCommand> _execute;
         private readonly Func<ControlCommand, bool> _canExecute;
@@ -26,18 +27,12 @@ namespace Cubic.Wizard
             _canExecute = canExecute;
         }
 
-        public event EventHandler CanExecuteChanged
-        {
-            add { CommandManager.RequerySuggested += value; }
-            remove { CommandManager.RequerySuggested -= value; }
-        }
-
-        public bool CanExecute(object parameter)
+        public override bool CanExecute(object parameter)
         {
             return _canExecute == null || _canExecute(this);
         }
 
-        public void Execute(object parameter)
+        public override void Execute(object parameter)
         {
             _execute(this);
         }

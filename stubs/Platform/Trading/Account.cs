@@ -93,12 +93,6 @@ namespace Cubic.Account.Position
 {
     public class PositionChangeArgs : EventArgs
     {
-        public PositionChangeArgs(SPositionRecord record)
-        {
-            Record = record;
-        }
-
-        public SPositionRecord Record { get; private set; }
     }
 
     public class SAcctPosition
@@ -167,7 +161,7 @@ namespace Cubic.Account.Position
             EventHandler<PositionChangeArgs> handler = PositionChanged;
             if (handler != null)
             {
-                handler(this, new PositionChangeArgs(this));
+                handler(this, new PositionChangeArgs());
             }
         }
     }
